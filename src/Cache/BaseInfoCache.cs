@@ -1,0 +1,116 @@
+using Common.Cache.Interface;
+using Common.Cache.Model;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.Linq;
+using System.Management;
+
+namespace Common.Cache
+{
+    /// <summary>
+    /// 基于内存的缓存
+    /// </summary>
+    [Export("BaseInfoCache",typeof(ICacheComponent))]
+    public class BaseInfoCache : ICacheComponent, IBaseInfoCache, ICache
+    {
+        static BaseInfoCache()
+        {
+            // The instance constructor runs LoadData here, so the first access to this type
+            // queries the database. DicSet is still null during that call.
+            baseInfoCache = new BaseInfoCache();
+            baseInfoCache.DicSet = new Dictionary<string, Dictionary<string, string>>();
+
+        }
+
+        private BaseInfoCache()
+        {
+            this.LoadData();
+           
+        }
+
+        public static BaseInfoCache Instance
+        {
+            get
+            {
+                return baseInfoCache;
+            }
+        }
+
+        static readonly BaseInfoCache baseInfoCache;
+
+        private Dictionary<string, Dictionary<string, string>> dicset;
+
+        public Dictionary<string, Dictionary<string, string>> DicSet
+        {
+            get
+            {
+                return dicset;
+            }
+            set
+            {
+                dicset = value;
+            }
+        }
+
+        BaseInfo _baseinfo;
+
+        /// <summary>
+        /// 获取磁盘ID
+        /// </summary>
+        /// <returns>磁盘ID</returns>
+        public string GetDiskId()
+        {
+            // Uses the first disk WMI enumerates. It returns null when there is none and throws
+            // when that disk reports no serial.
+            ManagementClass disks = new ManagementClass("Win32_DiskDrive");
+            ManagementObjectCollection moc = disks.GetInstances();
+            foreach (ManagementObject disk in moc)
+            {
+                return disk["SerialNumber"].ToString().Trim();
+            };
+            return null;
+        }
+
+        /// <summary>
+        /// 加载数据
+        /// </summary>
+        public void LoadData()
+        {
+            // Doubling single quotes keeps the serial inside the SQL string literal. A null disk
+            // id compares against an empty string.
+            _baseinfo = Env.SQLiteWrapper.First<BaseInfo>($"select * from t_b_baseinfo where diakserial = '{this.GetDiskId()?.Replace("'", "''")}'");
+        }
+        /// <summary>
+        /// 加载数据
+        /// </summary>
+        public void LoadDataIfNull(string companyId=null)
+        {
+            if (_baseinfo == null)
+            {
+                this.LoadData();
+            };
+            if (companyId==null)
+            {
+                // Without an explicit companyId, the company of the row loaded for this machine is
+                // used.
+                companyId = _baseinfo.CompanyId.ToString();
+            };
+            if(DicSet==null)
+            {
+                return;
+
+            };
+
+            // An existing entry is kept as is and never rebuilt.
+            if(DicSet.TryGetValue(companyId,out var dic))
+            {
+                return;
+
+            }  
+            
+            // The entry is built from this machine's loaded row, whichever companyId was passed.
+            this.DicSet.Add(companyId, Env.CacheBasicMethod.BasicToDictionary(baseInfoCache._baseinfo.CurrentLoan, baseInfoCache._baseinfo.OriginalLoanAmount, baseInfoCache._baseinfo.LoanPeriod));
+        }
+    }
+}

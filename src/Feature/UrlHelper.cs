@@ -1,0 +1,35 @@
+using System.Text;
+
+namespace Common.Feature
+{
+    /// <summary>
+    /// 地址流帮助类
+    /// </summary>
+    public static class UrlHelper
+    {
+        /// <summary>
+        /// Unicode码
+        /// </summary>
+        /// <param name="str">字符串</param>
+        /// <returns></returns>
+        public static string Encode(string str)
+        {
+            string rStr = str;
+            // Non-ASCII characters become %uXXXX escapes.
+            return System.Web.HttpUtility.UrlEncodeUnicode(rStr);
+        }
+
+        /// <summary>
+        /// Unicode解码
+        /// </summary>
+        /// <param name="str">字符串</param>
+        /// <returns></returns>
+        public static string Decode(string str)
+        {
+            string rStr = str;
+            // %uXXXX escapes are decoded directly. Plain %XX byte escapes are read as UTF-16
+            // bytes, pairing with Encode.
+            return System.Web.HttpUtility.UrlDecode(rStr, Encoding.Unicode);
+        }
+    }
+}

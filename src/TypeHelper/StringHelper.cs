@@ -1,0 +1,281 @@
+using Common.Model;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Security;
+using System.Text;
+
+namespace Common.TypeHelper
+{
+    public static class StringHelper
+    {
+        #region Convert To String
+        public static string Get(object obj, string defaultValue="")
+        {
+            return Get(obj?.ToString(), defaultValue);
+        }
+
+		
+        public static string Get(string str, string defaultValue = "")
+        {
+            // Null, empty or whitespace-only text gives defaultValue; other text comes back
+            // untrimmed, so "  a " stays as is.
+            return String.IsNullOrWhiteSpace(str) ? defaultValue : str;
+        }
+        public static string Get(int value, int defaultValue = 0, string format = null)
+        {
+            return ((value == defaultValue) ? defaultValue : value).ToString(format);
+        }
+        public static string Get(decimal value, string format = null, decimal defaultValue = 0)
+        {
+            // When value equals defaultValue, format is not applied: 0 with "0.00" gives "0", not
+            // "0.00".
+            return (value == defaultValue) ? defaultValue.ToString() : value.ToString(format);
+        }
+
+        public static string Get(double value, string format = null, double defaultValue = 0)
+        {
+            return (value == defaultValue) ? defaultValue.ToString() : value.ToString(format);
+        }
+        public static string Get(float value, string format = null, float defaultValue = 0)
+        {
+            return (value == defaultValue) ? defaultValue.ToString() : value.ToString(format);
+        }
+        public static string Get(long value, string format = null, long defaultValue = 0)
+        {
+            return (value == defaultValue) ? defaultValue.ToString() : value.ToString(format);
+        }
+        public static string Get(DateTime dateTime, string format = "yyyy-MM-dd HH:mm:ss", DateTime? defaultDateTime = null)
+        {
+            if (defaultDateTime == null) defaultDateTime = DateTime.MinValue;
+
+            // Dates at or before defaultDateTime, or DateTime.MinValue when none is given, print
+            // the default's culture text and ignore format.
+            return (dateTime <= defaultDateTime.Value) ? defaultDateTime.ToString() : dateTime.ToString(format);
+        }
+        public static string Get(Guid value, string format = "D", bool isCaseUpper = false)
+        {
+            // "D" gives 36 characters with hyphens, in lower case unless isCaseUpper is set.
+            var code = value.ToString(format);
+
+            return isCaseUpper ? code?.ToUpper() : code;
+        }
+
+        public static string Get(byte[] bytes, Encoding encoding = null)
+        {
+            return (encoding ?? Encoding.UTF8).GetString(bytes);
+        }
+
+		
+        public static string Get(Stream stream)
+        {
+            // Needs a seekable stream. Rewinding first keeps earlier reads from shortening the
+            // text, and the bytes are always decoded as UTF-8.
+            stream.Position = 0;
+            //创建数组，用于获取读取到的数据
+            var bytes = new Byte[stream.Length];
+
+            //读取流中数据到字节数组
+            var result = stream.Read(bytes, 0, bytes.Length);
+
+            return Get(bytes);
+        }
+        public static string Get(NameValueCollection list, char separator = '&')
+        {
+            // Gives text such as a=1&b=2.
+            return Get(list.ToList().Select(m => $"{m.Key}={m.Value}"), separator.ToString());
+
+        }
+
+        public static string Get<T>(IEnumerable<T> list, string separator = ",")
+        {
+            return String.Join(separator, list);
+        }
+        #endregion
+        #region Sort
+        /// <summary>
+        /// 汉字 获取拼音
+        /// 没有声音，返回本来的自己、
+        /// </summary>
+        /// <param name="str"></param>
+        /// <param name="isShort"></param>
+        /// <returns></returns>
+        public static string GetSpell(string str, bool isShort = false)
+        {
+            var pinyins = GetPinYin(str);
+            // Only the first reading of each entry is kept, and the full spelling is comma-joined:
+            // readings zhong and guo give "zhong,guo", while the short form gives "zg".
+            string totalPingYin = Get(pinyins.Datas.Select(m => m.Select(s => s).FirstOrDefault()));
+
+
+            if (!isShort) return totalPingYin;
+
+            string firstPingYin = pinyins.Datas.Select(m => m.Select(s => s).FirstOrDefault()).Where(s => !String.IsNullOrEmpty(s)).Select(s => s.Substring(0, 1)).Join(String.Empty);
+
+            return firstPingYin;
+        }
+        #endregion
+        public static PinYin GetPinYin(string str)
+        {
+            Dictionary<string, List<List<string>>> dictChar2PingYins = new Dictionary<string, List<List<string>>>() { { "", new List<List<string>> { new List<string> { "" } } } };
+
+            PinYin pinyin = new PinYin();
+            // Whitespace-only input trims to the "" key and yields a single empty reading. Null
+            // input throws at Trim.
+            if (dictChar2PingYins.ContainsKey(str.Trim()))
+            {
+                pinyin.Datas.AddRange(dictChar2PingYins[str.Trim()]);
+            }
+            else
+            {
+                var pinyinStr = str.ToPinYin();
+                if (!String.IsNullOrWhiteSpace(pinyinStr))
+                {
+                    // Each line of converter output becomes one list of comma-separated readings,
+                    // with empty entries dropped.
+                    pinyin.Datas.AddRange(pinyinStr.Split("\r\n").Select(m => m.Split(",", StringSplitOptions.RemoveEmptyEntries).ToList()));
+                    dictChar2PingYins[str.Trim()] = pinyin.Datas;
+                }
+                else
+                {
+                    // Text the converter cannot spell is kept as its own trimmed text.
+                    pinyin.Datas.Add(new List<string> { str.Trim() });
+                    dictChar2PingYins[str.Trim()] = pinyin.Datas;
+                    //同时，轮训该串里面每一个字,如果有的不是空格且在dictpin中不存在，就把该字符放到dictpin中
+                    foreach (char character in str.Trim())
+                    {
+                        if (!dictChar2PingYins.ContainsKey((new List<char> { character }).ToString()))
+                        {
+                            //汉字
+                            if ((int)character >= 0x4E00 && (int)character <= 0x9FA5)
+                            {
+                                var tempStr = character.ToString().ToPinYin();
+                                dictChar2PingYins[(new List<char> { character }).ToString()] = String.IsNullOrEmpty(tempStr) ? new List<List<string>> { new List<string> { character.ToString() } } : tempStr.Split("\r\n").Select(m => m.Split(",", StringSplitOptions.RemoveEmptyEntries).ToList()).ToList();
+                            }
+                            else
+                            {
+                                dictChar2PingYins[(new List<char> { character }).ToString()] = new List<List<string>> { new List<string> { character.ToString() } };
+                            }
+                        }
+                    }
+                }
+            }
+            return pinyin;
+        }
+        public static string GetSort(Dictionary<string, string> sort)
+        {
+            if (sort == null || sort.Count == 0)
+            {
+                // With no sort given, queries are ordered by Id, so the sorted type needs an Id
+                // property.
+                return "Id desc";
+            }
+
+            List<string> orderStrs = new List<string>();
+            foreach (var item in sort)
+            {
+                // {"Name":"asc","Age":"desc"} becomes "Name asc,Age desc".
+                orderStrs.Add($"{item.Key} {item.Value}");
+            }
+            return Get(orderStrs, ",");
+        }
+
+        public static string CutByteString(string str, int len, Encoding encoding = null)
+        {
+            return CutByteString(str, 0, len, encoding);
+        }
+        public static string CutByteString(string str, int startIndex, int len, Encoding encoding = null)
+        {
+            if (encoding == null) encoding = Encoding.UTF8;
+
+            List<byte> stringByte = encoding.GetBytes(str).ToList();
+            // len counts bytes, not characters; text that already fits is returned unchanged.
+            if (stringByte.Count > len)
+            {
+                //判断是否这最后两字是汉字否则出现乱码
+                while (true)
+                {
+                    // If both bytes before the cut are above 127, one more byte is dropped: "中文"
+                    // is 6 UTF-8 bytes, and len 4 becomes 3, which gives "中".
+                    if (len > 1 && stringByte[len - 1] > 127 && stringByte[len - 2] > 127)
+                    {
+                        len -= 1;
+                        break;
+                    }
+                    else
+                    {
+                        break;
+                    }
+                }
+                //截取一个长度的字符串
+                stringByte = stringByte.Skip(startIndex).Take(len).ToList();
+                str = encoding.GetString(stringByte.ToArray());
+            }
+
+            return str;
+        }
+    }
+    public static class StringExtension
+    {
+        public static bool IsEqual(this string str, string strB, bool ignoreCase = true, bool canNullOrEmpty = false)
+        {
+            // Blank on either side compares false, unless canNullOrEmpty is set and both are
+            // blank. The comparison follows the current culture.
+            if (canNullOrEmpty && String.IsNullOrWhiteSpace(str) && String.IsNullOrWhiteSpace(strB))
+                return true;
+            if (String.IsNullOrWhiteSpace(str) || String.IsNullOrWhiteSpace(strB)) return false;
+
+            return String.Compare(str, strB, ignoreCase) == 0;
+        }
+
+        /// <summary>
+        /// Removes repeated whole occurrences: "ababc" with "ab" gives "c". Called as
+        /// str.TrimStart() with no argument, the built-in char overload runs instead, because
+        /// instance methods win.
+        /// </summary>
+        public static string TrimStart(this string str, string trimStr = " ")
+        {
+            // An empty trimStr would loop forever, since every string starts with "".
+            if (String.IsNullOrEmpty(str) || String.IsNullOrEmpty(trimStr))
+                return str;
+
+            while (str.StartsWith(trimStr))
+            {
+                str = str.Substring(trimStr.Length, str.Length - trimStr.Length);
+            }
+
+            return str;
+        }
+        public static string TrimEnd(this string str, string trim = " ")
+        {
+            if (String.IsNullOrEmpty(str) || String.IsNullOrEmpty(trim)) return str;
+            while (str.EndsWith(trim))
+            {
+                str = str.Substring(0, str.Length - trim.Length);
+            }
+
+            return str;
+        }
+
+        public static string ToDefault(this object obj)
+        {
+            // Whitespace-only values become null; other values come back untrimmed.
+            if (String.IsNullOrWhiteSpace(obj?.ToString()))
+            {
+                return null;
+            }
+
+
+            return obj.ToString();
+        }
+        public static string ToNormalized(this string str)
+        {
+            // Compatibility normalization folds full-width forms, so "ＡＢ１" becomes "AB1".
+            return str.Normalize(NormalizationForm.FormKC);
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using System.Windows.Markup;
+using System.Windows;
+ 
+   namespace Common.UIFrame.Converters
+{
+    /// <summary>
+    /// 为null显示ToolTip
+    /// </summary>
+    public class TextBlockIsNullShowTipConverter : MarkupExtension, IValueConverter
+    {
+        private string _parameter;
+        /// <summary>
+        /// 参数
+        /// </summary>
+        public string Parameter { get => _parameter; set => _parameter = value; }
+
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return this;
+        }
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // A null value fails this pattern test and yields null, not the hint. Only a non-null
+            // empty string is replaced by Parameter, and non-string values also yield null.
+            if (value is string str)
+            {
+                if (string.IsNullOrEmpty(str))
+                {
+                    return Parameter;
+                }
+                else
+                {
+                    return str;
+                }
+            }
+            return null;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return null;
+        }
+    }
+}
