@@ -56,6 +56,24 @@ namespace Common.Cache
         BaseInfo _baseinfo;
 
         /// <summary>
+        /// 最后加载时间
+        /// </summary>
+        public DateTime LastDT { get; private set; }
+
+        /// <summary>
+        /// 更新间隔（秒）
+        /// </summary>
+        public int UpdateSecondTime { get; set; } = 60;
+
+        /// <summary>
+        /// 重新加载数据
+        /// </summary>
+        public void UpdateCache()
+        {
+            this.LoadData();
+        }
+
+        /// <summary>
         /// 获取磁盘ID
         /// </summary>
         /// <returns>磁盘ID</returns>
@@ -80,6 +98,7 @@ namespace Common.Cache
             // Doubling single quotes keeps the serial inside the SQL string literal. A null disk
             // id compares against an empty string.
             _baseinfo = Env.SQLiteWrapper.First<BaseInfo>($"select * from t_b_baseinfo where diakserial = '{this.GetDiskId()?.Replace("'", "''")}'");
+            this.LastDT = DateTime.Now;
         }
         /// <summary>
         /// 加载数据

@@ -4,6 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 using System.Collections.Specialized;
+using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security;
@@ -276,6 +278,122 @@ namespace Common.TypeHelper
         {
             // Compatibility normalization folds full-width forms, so "ＡＢ１" becomes "AB1".
             return str.Normalize(NormalizationForm.FormKC);
+        }
+
+        public static int GetInteger(this string str, int defaultValue = 0)
+        {
+            return Int32.TryParse(str, out var value) ? value : defaultValue;
+        }
+
+        public static decimal GetDecimal(this string str, decimal defaultValue = 0)
+        {
+            return Decimal.TryParse(str, out var value) ? value : defaultValue;
+        }
+
+        /// <summary>
+        /// "a=1,b=2" with "," and "=" gives {a:1, b:2}; an item without the key separator is skipped.
+        /// </summary>
+        public static Dictionary<string, string> GetSpliterDictionary(this string str, string itemSeparator, string keySeparator)
+        {
+            var result = new Dictionary<string, string>();
+            foreach (var item in str.Split(itemSeparator, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var index = item.IndexOf(keySeparator, StringComparison.Ordinal);
+                if (index >= 0)
+                {
+                    result[item.Substring(0, index).Trim()] = item.Substring(index + keySeparator.Length).Trim();
+                }
+            }
+            return result;
+        }
+
+        public static string Join(this IEnumerable<string> list, string separator)
+        {
+            return String.Join(separator, list);
+        }
+
+        public static List<KeyValuePair<string, string>> ToList(this NameValueCollection list)
+        {
+            return list.AllKeys.Select(key => new KeyValuePair<string, string>(key, list[key])).ToList();
+        }
+
+        public static string[] Split(this string str, string separator, StringSplitOptions options = StringSplitOptions.None)
+        {
+            return str.Split(new[] { separator }, options);
+        }
+
+        /// <summary>
+        /// Unihan_Readings 数据文件（bz2）路径，取配置 UnihanReadingsPath
+        /// </summary>
+        public static string UnihanReadingsPath { get; set; } = ConfigurationManager.AppSettings["UnihanReadingsPath"] ?? "/usr/share/unicode/Unihan_Readings.txt.bz2";
+
+        private static Dictionary<int, List<string>> readings;
+
+        /// <summary>
+        /// Each character's readings on a line of its own, comma-separated, most common first, lower
+        /// case without tone marks: "中国" gives "zhong\r\nguo".
+        /// A character without a reading stands for itself; "" when no character has a reading.
+        /// </summary>
+        public static string ToPinYin(this string str)
+        {
+            if (readings == null)
+            {
+                readings = LoadReadings(UnihanReadingsPath);
+            }
+
+            var lines = new List<string>();
+            var found = false;
+            for (var i = 0; i < str.Length; i++)
+            {
+                var code = Char.ConvertToUtf32(str, i);
+                if (Char.IsSurrogatePair(str, i)) i++;
+                if (readings.TryGetValue(code, out var list))
+                {
+                    found = true;
+                    lines.Add(String.Join(",", list));
+                }
+                else
+                {
+                    lines.Add(Char.ConvertFromUtf32(code));
+                }
+            }
+            return found ? String.Join("\r\n", lines) : String.Empty;
+        }
+
+        private static Dictionary<int, List<string>> LoadReadings(string path)
+        {
+            // kMandarin holds the most common reading, kHanyuPinlu the others by frequency,
+            // kHanyuPinyin the rest.
+            var fields = new[] { "kMandarin", "kHanyuPinlu", "kHanyuPinyin" };
+            var ranked = new Dictionary<int, SortedList<int, string>>();
+            using (var stream = new ICSharpCode.SharpZipLib.BZip2.BZip2InputStream(File.OpenRead(path)))
+            using (var reader = new StreamReader(stream, Encoding.UTF8))
+            {
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    var parts = line.Split('\t');
+                    var rank = parts.Length == 3 ? Array.IndexOf(fields, parts[1]) : -1;
+                    if (rank < 0) continue;
+
+                    var code = Convert.ToInt32(parts[0].Substring(2), 16);
+                    if (!ranked.TryGetValue(code, out var sorted)) ranked[code] = sorted = new SortedList<int, string>();
+                    var values = parts[2].Split(' ').Select(v => v.Contains(":") ? v.Substring(v.IndexOf(':') + 1) : v)
+                        .SelectMany(v => v.Split(',')).Select(v => v.Contains("(") ? v.Substring(0, v.IndexOf('(')) : v);
+                    foreach (var value in values)
+                    {
+                        sorted.Add(rank * 1000 + sorted.Count, value);
+                    }
+                }
+            }
+
+            return ranked.ToDictionary(m => m.Key, m => m.Value.Values.Select(RemoveTone).Where(v => v.Length > 0).Distinct().ToList());
+        }
+
+        private static string RemoveTone(string reading)
+        {
+            var chars = reading.Normalize(NormalizationForm.FormD).Where(c => CharUnicodeInfo.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark);
+            return new string(chars.ToArray()).ToLowerInvariant();
         }
     }
 }

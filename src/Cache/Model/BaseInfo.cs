@@ -11,5 +11,13 @@ namespace Common.Cache.Model
         }
 
         public string DiskId { get => diskId; set => diskId = value; }
+
+        public int CompanyId { get; set; }
+
+        public decimal CurrentLoan { get; set; }
+
+        public decimal OriginalLoanAmount { get; set; }
+
+        public int LoanPeriod { get; set; }
     }
 }
