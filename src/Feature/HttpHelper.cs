@@ -117,9 +117,9 @@ namespace Common.Feature
             Encoding resultEncoding = null,
             Action<HttpOptions> action = null)
         {
-            // The header carries model.Boundary, so the body from GetBuffer must be delimited with
+            // The header carries HttpUpload.Boundary, so the body from GetData must be delimited with
             // that same boundary. A null model throws here.
-            var item = PostDefault(url, contentType: $"multipart/form-data; boundary={model.Boundary}",
+            var item = PostDefault(url, contentType: $"multipart/form-data; boundary={HttpUpload.Boundary}",
                                      cookie: cookie,
                                      timeout: timeout,
                                      keepAlive: keepAlive,
@@ -127,7 +127,7 @@ namespace Common.Feature
                                      resultEncoding: resultEncoding);
 
             item.PostDataType = PostDataType.Byte;
-            item.ByteData = model.GetBuffer();
+            item.ByteData = model.GetData();
             action?.Invoke(item);
             return new WebRequestUtility().Request(item);
         }
@@ -165,7 +165,8 @@ namespace Common.Feature
             }
             if (resultEncoding != null)
             {
-                item.ResultEncoding = resultEncoding;
+                item.ResponseEncoding = resultEncoding;
+                item.AutoSetEncoding = false;
             }
             // An empty string counts as not supplied.
             if (!string.IsNullOrEmpty(contentType))

@@ -356,7 +356,7 @@ namespace Common.Feature
                 //声明一个临时字符串用来承载内容
                 string temp = item.ResponseEncoding.GetString(ResponseByte);
                 //匹配<meta http-equiv="Content-Type" contect="text/html;charset=utf-8" />或<meta charset="utf-8" />
-                string charinset = RegTool.GetValue(temp, "(?i)(?<=<meta.+?charset=([\"|']?))[^\"']*");
+                string charinset = RegTool.GetValue(temp, "(?i)(?<=<meta.+?charset=([\"|']?))[^\"']+");
                 try
                 {
                     // This overwrites ResponseEncoding on the options object, so reusing the
@@ -522,7 +522,7 @@ namespace Common.Feature
                 }
                 else
                 {
-                    buffer2 = encode.GetBytes("Content-Disposition: form-data; " + fileField);
+                    buffer2 = encode.GetBytes("Content-Disposition: form-data; name=\"" + fieldName + fileField);
                     formData.AddRange(buffer2);
                 }
             }
@@ -552,11 +552,15 @@ namespace Common.Feature
             /// <returns>响应结果</returns>
             public static string HttpPostData(string url, MsMultiPartFormData form, string filePath, string fileKeyName = "file", int timeOut = 360000)
             {
+                if (!string.IsNullOrEmpty(filePath))
+                {
+                    form.AddStreamFile(fileKeyName, Path.GetFileName(filePath), File.ReadAllBytes(filePath));
+                }
                 #region 初始化请求对象
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                 request.Method = "POST";
                 request.KeepAlive = true;
-                request.Timeout = 605000;
+                request.Timeout = timeOut;
                 // The boundary in this header must match the one written into the form body.
                 request.ContentType = "multipart/form-data;charset=utf-8;boundary=" + form.Boundary;
                 #endregion
