@@ -6,6 +6,16 @@ namespace ILEmit
     {
         private double value;
 
+        public DoubleStackValue(double value)
+        {
+            this.value = value;
+        }
+
+        public override TypeCode CalcTypeCode()
+        {
+            return TypeCode.Double;
+        }
+
         public override long ToInt64()
         {
             return (long)this.value;

@@ -1,3 +1,5 @@
+using System;
+
 namespace ILEmit
 {
     public sealed class LongStackValue : StackValue
@@ -7,6 +9,11 @@ namespace ILEmit
         public LongStackValue(long value)
         {
             this.value = value;
+        }
+
+        public override TypeCode CalcTypeCode()
+        {
+            return TypeCode.Int64;
         }
 
         /// <summary>

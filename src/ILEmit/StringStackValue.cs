@@ -11,6 +11,11 @@ namespace ILEmit
             this.value = value;
         }
 
+        public override TypeCode CalcTypeCode()
+        {
+            return TypeCode.String;
+        }
+
         public override void SetValue(object value)
         {
             // Null is kept as null; any other value is stored as its Convert.ToString text.
