@@ -119,5 +119,17 @@ namespace Common.UIFrame.Control
             get => (Brush)GetValue(PressedForegroundProperty);
             set => SetValue(PressedForegroundProperty, value);
         }
+
+        public static readonly DependencyProperty
+            DataProperty = DependencyProperty.Register(nameof(Data), typeof(Geometry), typeof(DButton), new FrameworkPropertyMetadata(null));
+
+        /// <summary>
+        /// 按钮图形，由模板绘制
+        /// </summary>
+        public Geometry Data
+        {
+            get => (Geometry)GetValue(DataProperty);
+            set => SetValue(DataProperty, value);
+        }
     }
 }

@@ -1,4 +1,3 @@
-using Common.Common;
 using System;
 using System.Globalization;
 using System.Windows.Data;

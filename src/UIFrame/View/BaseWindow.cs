@@ -25,7 +25,7 @@ namespace Common.UIFrame.View
            new PropertyMetadata(null, null));
 
         public readonly static DependencyProperty MinMaxWinButtonVisibleProperty = DependencyProperty.Register("MinMaxWinButtonVisible", typeof(bool), typeof(BaseWindow),
-          new PropertyMetadata(null, null));
+          new PropertyMetadata(true, null));
 
         /// <summary>
         /// 是否显示最大化和最小化按钮
@@ -50,6 +50,7 @@ namespace Common.UIFrame.View
         /// </summary>
         public BaseWindow()
         {
+            InitializeComponent();
             Loaded += BaseWindow_Loaded;
             Unloaded += BaseWindow_UnLoaded;
             // Borderless, so this window's own buttons and title area replace the system frame.
@@ -58,8 +59,8 @@ namespace Common.UIFrame.View
 
         protected override void OnStateChanged(EventArgs e)
         {
-            // Maximized swaps the maximize button for the restore button. Normal puts back the
-            // size saved before maximizing.
+            // Maximized swaps the maximize button for the restore button. Normal swaps them back
+            // and puts back the size saved before maximizing.
             switch (WindowState)
             {
                 case WindowState.Maximized:
@@ -77,6 +78,9 @@ namespace Common.UIFrame.View
                         Height = baseheight - 1;
                     if (basewidth != 0)
                         Width = basewidth;
+                    MinMaxWinButtonVisible = true;
+                    maxBtn.Visibility = Visibility.Visible;
+                    normalBtn.Visibility = Visibility.Collapsed;
                     break;
             }
             base.OnStateChanged(e);

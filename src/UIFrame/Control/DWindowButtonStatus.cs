@@ -1,0 +1,8 @@
+namespace Common.UIFrame.Control;
+
+public enum DWindowButtonStatus
+{
+    Normal,
+    Hover,
+    Pressed
+}
