@@ -17,7 +17,8 @@ namespace Common.UIFrame.Behavior
         /// <summary>
         /// The auto show tooltip when ellipsed property
         /// </summary>
-        public DependencyProperty AutoShowTooltipWhenEllipsedProperty;
+        public static readonly DependencyProperty AutoShowTooltipWhenEllipsedProperty =
+            DependencyProperty.Register("AutoShowTooltipWhenEllipsed", typeof(bool), typeof(ComBoxEllipseBehavior));
 
         /// <summary>
         /// Gets or sets the associated object.

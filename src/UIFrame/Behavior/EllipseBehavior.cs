@@ -124,7 +124,7 @@ namespace Common.UIFrame.Behavior
                 //主要处理解绑节点的情况
                 this.AssociatedObject.ToolTip = null;
                 // Only NoWrap text is reset here; wrapping text keeps whatever tooltip it had.
-                // Nothing in this class sets IsEnabled back to true.
+                // SetToolTip enables the tooltip again once the text is trimmed.
                 ToolTipService.SetIsEnabled(this.AssociatedObject, false);
             }
         }
@@ -185,6 +185,18 @@ namespace Common.UIFrame.Behavior
             if (!this.AutoShowTooltipWhenEllipsed)
             {
                 return;
+            }
+
+            // The whole text in a TextBlock, the form SetToolTipValue updates, shown in the
+            // application's tooltip style.
+            if (obj is TextBlock tb)
+            {
+                tb.ToolTip = new ToolTip
+                {
+                    Style = this.toolTipStyle,
+                    Content = new TextBlock { Text = tb.Text, TextWrapping = TextWrapping.Wrap }
+                };
+                ToolTipService.SetIsEnabled(tb, true);
             }
         }
 

@@ -1,3 +1,4 @@
+using Common.UIFrame.Command;
 using Common.UIFrame.View;
 using System;
 using System.Windows;
@@ -259,6 +260,12 @@ namespace Common.UIFrame.Control
 
         private static void OnUseResizeBorderChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            // Before the source is initialised there is no chrome yet; OnSourceInitialized then
+            // reads the new value itself.
+            if (d is DWindow window && WindowChrome.GetWindowChrome(window) != null)
+            {
+                window.ApplyWindowChrome((bool)e.NewValue);
+            }
         }
 
         /// <summary>
@@ -325,6 +332,10 @@ namespace Common.UIFrame.Control
         }
 
 
+        /// <summary>
+        /// Shows the system menu of the window holding the command parameter (the window itself or
+        /// any element in it), below the caption.
+        /// </summary>
         public static ICommand SysmenuCommand { get; }
 
         public Style WindowIconStyle
@@ -419,6 +430,16 @@ namespace Common.UIFrame.Control
             // Example: a system caption height of 23 gives 24. GetGridHeight wraps the value in a
             // pixel GridLength and Value returns the same number.
             _captionHeight = GetGridHeight(captionHeight + 1.0).Value;
+            SysmenuCommand = new DelegateCommand
+            {
+                ExecuteAction = delegate (object parameter)
+                {
+                    if (parameter is DependencyObject element && (element as DWindow ?? Window.GetWindow(element)) is DWindow window)
+                    {
+                        WindowUtils.ShowSystemMenu(window, new Point(0.0, window.CaptionHeight));
+                    }
+                }
+            };
         }
  
         /// <summary>
@@ -455,6 +476,11 @@ namespace Common.UIFrame.Control
         {
             
             base.OnApplyTemplate();
+            // A template with a PART_Border keeps it inside the screen while maximised.
+            if (GetTemplateChild("PART_Border") is Border border)
+            {
+                new MaximizedWindowFixer(this, border);
+            }
         }
 
         protected override void OnStateChanged(EventArgs e)
@@ -465,6 +491,7 @@ namespace Common.UIFrame.Control
         protected override void OnSourceInitialized(EventArgs e)
         {
             base.OnSourceInitialized(e);
+            ApplyWindowChrome(null);
         }
 
         public void InitializeViewModel()
@@ -513,6 +540,16 @@ namespace Common.UIFrame.Control
             wc.GlassFrameThickness = new Thickness(0.0, 0.0, 0.01, 0.0);
             wc.UseAeroCaptionButtons = false;
             WindowUtils.UpdateWin32Style(this);
+        }
+
+        /// <summary>
+        /// Sets a new chrome on this window, so the window handle picks up the changed settings.
+        /// </summary>
+        private void ApplyWindowChrome(bool? useResizeBorder)
+        {
+            WindowChrome windowChrome = WindowChromeCreate();
+            WindowChromeInitialize(windowChrome, useResizeBorder);
+            WindowChrome.SetWindowChrome(this, windowChrome);
         }
 
         /// <summary>

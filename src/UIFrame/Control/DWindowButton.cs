@@ -60,6 +60,7 @@ public class DWindowButton : DButton
 
     public DWindowButton()
     {
+        Loaded += DWindowButton_Loaded;
     }
 
     protected override void OnClick()

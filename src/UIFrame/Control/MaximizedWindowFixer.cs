@@ -49,7 +49,12 @@ internal sealed class MaximizedWindowFixer
         }
     }
 
+    /// <summary>
+    /// A maximised window reaches past the screen by the system resize border on every side, so
+    /// the border is padded by that much to keep its content on screen.
+    /// </summary>
     private void UpdatePadding(DWindow window)
     {
+        border.Padding = SystemParameters.WindowResizeBorderThickness;
     }
 }
