@@ -11,16 +11,22 @@ namespace Common.TypeHelper
     {
         public static IOrderedQueryable<TSource> Order<TSource>(this IQueryable<TSource> source, string sort)
         {
-            // Each field/direction pair from the sort text is applied in turn, starting from
-            // source when it is not already ordered.
+            // The first field/direction pair orders source, each later pair orders within it
+            // (ThenBy), so "Name asc,Age desc" sorts by Name first.
             IOrderedQueryable<TSource> orderQueryable = source as IOrderedQueryable<TSource>;
+            var isThen = false;
             sort.GetSort().ToList().ForEach(item =>
             {
-                orderQueryable = (orderQueryable ?? source).Order(item.Key, item.Value);
+                orderQueryable = (isThen ? orderQueryable : source).Order(item.Key, item.Value, isThen);
+                isThen = true;
             });
             return orderQueryable;
         }
         public static IOrderedQueryable<TSource> Order<TSource>(this IQueryable<TSource> query, string field, string order)
+        {
+            return query.Order(field, order, false);
+        }
+        private static IOrderedQueryable<TSource> Order<TSource>(this IQueryable<TSource> query, string field, string order, bool isThen)
         {
             if (String.IsNullOrWhiteSpace(field) || String.IsNullOrWhiteSpace(order))
                 return query as IOrderedQueryable<TSource>;
@@ -28,13 +34,13 @@ namespace Common.TypeHelper
             // Keeps the two-parameter generic definitions, which leaves out the overloads that
             // take a comparer.
             var methodInfos = typeof(Queryable).GetMethods().Where(m =>
-                m.Name.StartsWith("OrderBy", StringComparison.OrdinalIgnoreCase)
+                m.Name.StartsWith(isThen ? "ThenBy" : "OrderBy", StringComparison.OrdinalIgnoreCase)
                 && m.ReturnType != typeof(IOrderedQueryable<TSource>)
                 && m.IsGenericMethodDefinition
                 && m.GetParameters().Length == 2);
 
             // 获取 OrderBy() 或 OrderByDescending() 的泛型方法定义    
-            MethodInfo methodInfo = methodInfos.First(m => m.Name.Equals(order.IsEqual("desc") ? "OrderByDescending" : "OrderBy", StringComparison.OrdinalIgnoreCase));
+            MethodInfo methodInfo = methodInfos.First(m => m.Name.Equals((isThen ? "ThenBy" : "OrderBy") + (order.IsEqual("desc") ? "Descending" : ""), StringComparison.OrdinalIgnoreCase));
 
             var tsrType = typeof(TSource);
 

@@ -280,9 +280,13 @@ namespace Common.TypeHelper
             return str.Normalize(NormalizationForm.FormKC);
         }
 
+        /// <summary>
+        /// Decimal text such as "2.00" (as IntHelper.Get(decimal) hands on) gives its integer part.
+        /// </summary>
         public static int GetInteger(this string str, int defaultValue = 0)
         {
-            return Int32.TryParse(str, out var value) ? value : defaultValue;
+            if (Int32.TryParse(str, out var value)) return value;
+            return Decimal.TryParse(str, out var number) && number > Int32.MinValue - 1m && number < Int32.MaxValue + 1m ? (int)number : defaultValue;
         }
 
         public static decimal GetDecimal(this string str, decimal defaultValue = 0)
@@ -392,8 +396,9 @@ namespace Common.TypeHelper
 
         private static string RemoveTone(string reading)
         {
-            var chars = reading.Normalize(NormalizationForm.FormD).Where(c => CharUnicodeInfo.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark);
-            return new string(chars.ToArray()).ToLowerInvariant();
+            // The diaeresis of ü is no tone mark: nǚ gives nü, kept apart from nu.
+            var chars = reading.Normalize(NormalizationForm.FormD).Where(c => c == '\u0308' || CharUnicodeInfo.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark);
+            return new string(chars.ToArray()).Normalize(NormalizationForm.FormC).ToLowerInvariant();
         }
     }
 }
