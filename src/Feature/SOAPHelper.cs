@@ -65,6 +65,9 @@ namespace Common.Feature
             // or on the next line.
             XElement xfm = doc.Root.Element(XName.Get("Body", doc.Root.Name.NamespaceName));
             xfm = xfm.FirstNode as XElement;
+            // The pairs sit in the data element (GsRespData) inside the response element, as
+            // ToXml writes them.
+            xfm = xfm.FirstNode as XElement;
             IEnumerable<XElement> elements = xfm.Elements();
             foreach (XElement element in elements)
             {

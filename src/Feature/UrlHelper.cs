@@ -27,9 +27,9 @@ namespace Common.Feature
         public static string Decode(string str)
         {
             string rStr = str;
-            // %uXXXX escapes are decoded directly. Plain %XX byte escapes are read as UTF-16
-            // bytes, pairing with Encode.
-            return System.Web.HttpUtility.UrlDecode(rStr, Encoding.Unicode);
+            // %uXXXX escapes are decoded directly. Plain characters and %XX byte escapes are
+            // ASCII, read as UTF-8 bytes, pairing with Encode.
+            return System.Web.HttpUtility.UrlDecode(rStr, Encoding.UTF8);
         }
     }
 }
