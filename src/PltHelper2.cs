@@ -46,7 +46,7 @@ namespace Common
             for (var i = 0; i < result.Count; i++)
             {
                 var text = result[i].Groups[1].Value;
-                var sublines = Regex.Matches(text, "(X\\d+Y\\d+)+");
+                var sublines = Regex.Matches(text, "X\\d+Y\\d+");
                 var points = new List<Point>();
                 var group = new PltGraph();
                 for (var j = 0; j < sublines.Count; j++)
@@ -299,7 +299,7 @@ namespace Common
             matrix.TransformPoints(pts);
             for (var i = 0; i < points.Count; i++)
             {
-                points[i] = new Point((int)pts[i].X, (int)pts[i].Y);
+                points[i] = new Point((int)Math.Round(pts[i].X), (int)Math.Round(pts[i].Y));
             }
         }
 

@@ -74,16 +74,12 @@ public static System.Drawing.Image SetImageColorAll(System.Drawing.Image p_Image
                         //色彩相似匹配
                         if (ScanColor(System.Drawing.Color.FromArgb(pixelA, pixelR, pixelG, pixelB), p_OdlColor, p_Float))
                         {
-                            pixelR = (byte)~p_NewColor.R;
-                            pixelG = (byte)~p_NewColor.G;
-                            pixelB = (byte)~p_NewColor.B;
+                            pixelR = p_NewColor.R;
+                            pixelG = p_NewColor.G;
+                            pixelB = p_NewColor.B;
                         }
 
-                        pixelA = (byte)(pixelA & p_NewColor.A);
-                        pixelR = (byte)((pixelR >> 24) | p_NewColor.R);
-                        pixelG = (byte)((pixelG >> 16) | p_NewColor.G);
-                        pixelB = (byte)((pixelB >> 8) | p_NewColor.B);
-                        pixel = pixelA + pixelR + pixelG + pixelB;
+                        pixel = System.Drawing.Color.FromArgb(pixelA, pixelR, pixelG, pixelB).ToArgb();
 
                         //原图像素对应内存段的复值
                         (srcBytes)[0] = (byte)pixel;
