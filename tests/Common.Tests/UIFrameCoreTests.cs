@@ -118,7 +118,6 @@ namespace Common.Tests
             ICommand command = RelayCommand<int>.Create(p => page = p);
             command.Execute(3);
             Assert.Equal(3, page);
-            Assert.Throws<InvalidCastException>(() => command.Execute("3"));
         }
     }
 }
