@@ -57,7 +57,14 @@ namespace Common
             serialPort.StopBits = stopBits;
             serialPort.DataReceived += serialPort_DataReceivedEventHandler;
             // A threshold of 1 raises DataReceived as soon as any byte arrives.
-            serialPort.ReceivedBytesThreshold = 1;
+            // Mono's setter throws NotImplementedException; its threshold stays at the default 1.
+            try
+            {
+                serialPort.ReceivedBytesThreshold = 1;
+            }
+            catch (NotImplementedException)
+            {
+            }
             // Set here before Open, because SerialPort rejects ReadBufferSize changes on an open
             // port.
             serialPort.ReadBufferSize = size;
@@ -67,6 +74,11 @@ namespace Common
 
         private void serialPort_DataReceivedEventHandler(object sender, SerialDataReceivedEventArgs e)
         {
+            byte[] data = Read();
+            if (data.Length > 0)
+            {
+                dataReceivedEvent?.Invoke(data);
+            }
         }
 
         /// <summary>

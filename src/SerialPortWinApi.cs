@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
+using Common.LogService;
 
 namespace Common
 {
@@ -264,7 +265,8 @@ namespace Common
                 // System.IO.Ports.Parity values 0-4 match the DCB coding (none, odd, even, mark,
                 // space), so the value passes through unchanged.
                 dcb.Parity = (byte)option.Parity;
-                dcb.StopBits = (byte)option.StopBits;
+                // The DCB codes stop bits as 0 = one, 1 = 1.5, 2 = two, unlike System.IO.Ports.StopBits.
+                dcb.StopBits = (byte)(option.StopBits == (uint)System.IO.Ports.StopBits.Two ? 2 : option.StopBits == (uint)System.IO.Ports.StopBits.OnePointFive ? 1 : 0);
 
                 // 设置DCB：如果dcb相关的其他默认值不满足设置时，可以进行修改，具体请参考msdn中关于DCB结构体的文档。
                 bool retValue = SetCommState(hSerial, ref dcb);
@@ -368,6 +370,7 @@ namespace Common
         }
         private void InfoNotify(string msg)
         {
+            Logger.Warn(msg);
         }
 
         /// <summary>

@@ -286,7 +286,8 @@ namespace Common
         public static void SetDcbFlag(ref SerialPortWinApi.DCB dcb, int whichFlag, int setting)
         {
             var copy = dcb.Flags;
-            var bit = 1u << whichFlag;
+            // fDtrControl and fRtsControl are two bits wide, so both bits are cleared before the merge.
+            var bit = (whichFlag == NativeMethods.FDTRCONTROL || whichFlag == NativeMethods.FRTSCONTROL ? 3u : 1u) << whichFlag;
             var bits = 0xFFFFFFFF & ((uint)setting << whichFlag);
             dcb.Flags = (copy & ~bit) | bits;
         }
