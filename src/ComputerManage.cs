@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
+using System.Management;
 using System.Net.NetworkInformation;
 using System.Threading;
 
@@ -99,6 +100,12 @@ namespace Common
             Disks = GetDisks();
             MacAddressIP = GetMacAddressIp();
             TotalPhysicalMemory = GetTotalPhysicalMemory();
+            _culture = CultureInfo.CurrentCulture;
+            _timeZone = TimeZoneInfo.Local;
+            Culture = _culture.DisplayName;
+            CultureName = _culture.Name;
+            TimeZone = (int)_timeZone.BaseUtcOffset.TotalHours;
+            TimeZoneName = _timeZone.DisplayName;
         }
 
         /// <summary>
@@ -128,12 +135,12 @@ namespace Common
         /// <returns></returns>
         private string GetSystemType()
         {
-            return "Win64";
+            return (Environment.OSVersion.Platform == PlatformID.Win32NT ? "Win" : Environment.OSVersion.Platform.ToString()) + (Environment.Is64BitOperatingSystem ? "64" : "32");
         }
 
         private string GetOSName()
         {
-            string sys = "Win10";
+            string sys = Environment.OSVersion.VersionString;
             return sys;
         }
 
@@ -156,6 +163,10 @@ namespace Common
         {
 
             List<ComputerCpuInfo> list = new List<ComputerCpuInfo>();
+            foreach (ManagementObject mo in new ManagementClass("Win32_Processor").GetInstances())
+            {
+                list.Add(new ComputerCpuInfo() { DeviceID = mo["DeviceID"]?.ToString(), Name = mo["Name"]?.ToString(), ProcessorId = mo["ProcessorId"]?.ToString() });
+            }
 
             return list;
         }
@@ -168,6 +179,10 @@ namespace Common
         {
 
             List<ComputerDiskInfo> list = new List<ComputerDiskInfo>();
+            foreach (ManagementObject mo in new ManagementClass("Win32_DiskDrive").GetInstances())
+            {
+                list.Add(new ComputerDiskInfo() { Model = mo["Model"]?.ToString(), MediaType = mo["MediaType"]?.ToString() });
+            }
 
             return list;
         }
@@ -218,6 +233,10 @@ namespace Common
         private string GetTotalPhysicalMemory()
         {
             string memory = "";
+            foreach (ManagementObject mo in new ManagementClass("Win32_ComputerSystem").GetInstances())
+            {
+                memory = mo["TotalPhysicalMemory"].ToString();
+            }
             return memory;
         }
 

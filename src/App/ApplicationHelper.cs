@@ -123,8 +123,11 @@ namespace Common.App
             try
             {
                 var current = Process.GetCurrentProcess();
-                // 获取同名进程，筛选对方进程（存在自残性）
-                var other = Process.GetProcessesByName(current.ProcessName)?.FirstOrDefault(x => x.Id != current.Id);
+                // 获取同名进程，筛选对方进程（存在自残性）。Under Mono the other copies go by the runtime's
+                // name (its main module, e.g. mono-sgen) and hold the program among their modules.
+                var program = Path.GetFileName(Assembly.GetEntryAssembly().Location);
+                var other = Process.GetProcessesByName(current.ProcessName).Concat(Process.GetProcessesByName(Path.GetFileNameWithoutExtension(current.MainModule.FileName)))
+                    .FirstOrDefault(x => x.Id != current.Id && x.Modules.Cast<ProcessModule>().Any(m => string.Equals(m.ModuleName, program, StringComparison.OrdinalIgnoreCase)));
 
                 // 是否存在其他可区分的程序
                 if (other is null)

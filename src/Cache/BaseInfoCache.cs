@@ -17,7 +17,7 @@ namespace Common.Cache
         static BaseInfoCache()
         {
             // The instance constructor runs LoadData here, so the first access to this type
-            // queries the database. DicSet is still null during that call.
+            // queries the database.
             baseInfoCache = new BaseInfoCache();
             baseInfoCache.DicSet = new Dictionary<string, Dictionary<string, string>>();
 
@@ -39,7 +39,7 @@ namespace Common.Cache
 
         static readonly BaseInfoCache baseInfoCache;
 
-        private Dictionary<string, Dictionary<string, string>> dicset;
+        private Dictionary<string, Dictionary<string, string>> dicset = new Dictionary<string, Dictionary<string, string>>();
 
         public Dictionary<string, Dictionary<string, string>> DicSet
         {
@@ -129,7 +129,7 @@ namespace Common.Cache
             }  
             
             // The entry is built from this machine's loaded row, whichever companyId was passed.
-            this.DicSet.Add(companyId, Env.CacheBasicMethod.BasicToDictionary(baseInfoCache._baseinfo.CurrentLoan, baseInfoCache._baseinfo.OriginalLoanAmount, baseInfoCache._baseinfo.LoanPeriod));
+            this.DicSet.Add(companyId, Env.CacheBasicMethod.BasicToDictionary(this._baseinfo.CurrentLoan, this._baseinfo.OriginalLoanAmount, this._baseinfo.LoanPeriod));
         }
     }
 }
