@@ -6,7 +6,7 @@ using Common.TypeHelper;
 namespace Example
 {
     /// <summary>
-    /// A few of the library's jobs, with their results printed.
+    /// A few of the library's features, with their results printed.
     /// </summary>
     internal static class Program
     {

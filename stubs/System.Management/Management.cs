@@ -1,6 +1,7 @@
 // Stand-in for the WMI part of the framework's System.Management (which Mono does not implement): the
-// members Common calls (ManagementClass(path).GetInstances(), the collection, ManagementObject["Property"])
-// answering Win32_DiskDrive, Win32_Processor and Win32_ComputerSystem from /sys and /proc of this machine.
+// members Common calls (ManagementClass(name).GetInstances(), the collection, ManagementObject["Property"])
+// answering the properties it reads of Win32_DiskDrive, Win32_Processor and Win32_ComputerSystem from /sys
+// and /proc of this machine.
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,28 +13,11 @@ namespace System.Management
     /// <summary>
     /// A WMI instance: its properties by name (null when this machine does not report one).
     /// </summary>
-    public class ManagementBaseObject : IDisposable
+    public class ManagementBaseObject
     {
         internal readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
-        /// <summary>
-        /// The value of the named property; an unknown name throws as WMI does ("Not found").
-        /// </summary>
-        public object this[string propertyName]
-        {
-            get
-            {
-                if (!this.values.TryGetValue(propertyName, out object value))
-                {
-                    throw new ManagementException("Not found");
-                }
-                return value;
-            }
-        }
-
-        public void Dispose()
-        {
-        }
+        public object this[string propertyName] => this.values[propertyName];
     }
 
     /// <summary>
@@ -44,7 +28,7 @@ namespace System.Management
     }
 
     /// <summary>
-    /// A WMI class, named by a path such as "Win32_DiskDrive" or "root\cimv2:Win32_DiskDrive".
+    /// A WMI class, named such as "Win32_DiskDrive".
     /// </summary>
     public class ManagementClass : ManagementObject
     {
@@ -52,11 +36,11 @@ namespace System.Management
 
         public ManagementClass(string path)
         {
-            this.className = path?.Substring(path.LastIndexOf(':') + 1) ?? "";
+            this.className = path;
         }
 
         /// <summary>
-        /// The instances of the class read now from this machine; an unknown class throws "Invalid class".
+        /// The instances of the class read now from this machine.
         /// </summary>
         public ManagementObjectCollection GetInstances()
         {
@@ -69,7 +53,7 @@ namespace System.Management
                 case "win32_computersystem":
                     return new ManagementObjectCollection(new[] { Machine.ComputerSystem() });
                 default:
-                    throw new ManagementException("Invalid class");
+                    throw new NotSupportedException(this.className);
             }
         }
     }
@@ -77,7 +61,7 @@ namespace System.Management
     /// <summary>
     /// The instances GetInstances found.
     /// </summary>
-    public class ManagementObjectCollection : IEnumerable, IDisposable
+    public class ManagementObjectCollection : IEnumerable
     {
         private readonly List<ManagementObject> items;
 
@@ -86,23 +70,7 @@ namespace System.Management
             this.items = items.ToList();
         }
 
-        public int Count => this.items.Count;
-
         public IEnumerator GetEnumerator() => this.items.GetEnumerator();
-
-        public void Dispose()
-        {
-        }
-    }
-
-    /// <summary>
-    /// A WMI error.
-    /// </summary>
-    public class ManagementException : SystemException
-    {
-        public ManagementException(string message) : base(message)
-        {
-        }
     }
 
     /// <summary>
@@ -138,12 +106,11 @@ namespace System.Management
         }
 
         /// <summary>
-        /// Block devices backed by hardware (a device link, not a CD-ROM), in name order, as \\.\PHYSICALDRIVEn.
+        /// Block devices backed by hardware (a device link, not a CD-ROM), in name order.
         /// </summary>
         internal static IEnumerable<ManagementObject> DiskDrives()
         {
             var names = Directory.Exists("/sys/block") ? Directory.GetDirectories("/sys/block").Select(Path.GetFileName) : Enumerable.Empty<string>();
-            uint index = 0;
             foreach (string name in names.Where(n => !n.StartsWith("sr")).OrderBy(n => n, StringComparer.Ordinal))
             {
                 string dir = "/sys/block/" + name;
@@ -152,17 +119,10 @@ namespace System.Management
                     continue;
                 }
                 string driver = (Read(dir + "/device/uevent") ?? "").Split('\n').FirstOrDefault(l => l.StartsWith("DRIVER="))?.Substring(7);
-                string serial = Read(dir + "/device/serial") ?? Read(dir + "/serial") ?? Read(dir + "/device/wwid");
-                ulong.TryParse(Read(dir + "/size"), out ulong sectors);
-                bool removable = Read(dir + "/removable") == "1";
                 yield return Instance(
-                    "DeviceID", @"\\.\PHYSICALDRIVE" + index,
-                    "Index", index++,
-                    "Name", "/dev/" + name,
                     "Model", Read(dir + "/device/model") ?? Read(dir + "/device/name") ?? driver,
-                    "SerialNumber", serial,
-                    "MediaType", removable ? "Removable Media" : "Fixed hard disk media",
-                    "Size", sectors * 512);
+                    "SerialNumber", Read(dir + "/device/serial") ?? Read(dir + "/serial") ?? Read(dir + "/device/wwid"),
+                    "MediaType", Read(dir + "/removable") == "1" ? "Removable Media" : "Fixed hard disk media");
             }
         }
 
@@ -183,10 +143,7 @@ namespace System.Management
                 yield return Instance(
                     "DeviceID", "CPU" + n++,
                     "Name", Get(cpu, "model name") ?? Get(cpu, "Hardware") ?? Get(cpu, "Processor") ?? Get(cpu, "cpu model") ?? Get(cpu, "isa"),
-                    "Manufacturer", Get(cpu, "vendor_id") ?? Get(cpu, "CPU implementer"),
-                    "ProcessorId", ProcessorId(cpu),
-                    "NumberOfCores", uint.TryParse(Get(cpu, "cpu cores"), out uint cores) ? cores : (uint)package.Count(),
-                    "NumberOfLogicalProcessors", (uint)package.Count());
+                    "ProcessorId", ProcessorId(cpu));
             }
         }
 
@@ -239,14 +196,7 @@ namespace System.Management
         {
             string memTotal = (Read("/proc/meminfo") ?? "").Split('\n').FirstOrDefault(l => l.StartsWith("MemTotal:"));
             ulong.TryParse(memTotal?.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[1], out ulong kb);
-            var processors = Processors().ToList();
-            return Instance(
-                "Name", Read("/proc/sys/kernel/hostname") ?? Environment.MachineName,
-                "Manufacturer", Read("/sys/class/dmi/id/sys_vendor"),
-                "Model", Read("/sys/class/dmi/id/product_name"),
-                "NumberOfProcessors", (uint)processors.Count,
-                "NumberOfLogicalProcessors", (uint)processors.Sum(p => (uint)p["NumberOfLogicalProcessors"]),
-                "TotalPhysicalMemory", kb * 1024);
+            return Instance("TotalPhysicalMemory", kb * 1024);
         }
     }
 }

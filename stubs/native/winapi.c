@@ -1,7 +1,7 @@
 /*
  * Stand-in for the Win32 calls Common makes through P/Invoke: kernel32's CreateFile, GetCommState,
- * SetCommState, BuildCommDCB, Get/SetCommTimeouts, ReadFile, WriteFile, SetupComm, CloseHandle,
- * GetLastError, GetVolumeInformation and user32's SetWindowDisplayAffinity (signatures as declared in
+ * SetCommState, ReadFile, WriteFile, CloseHandle, GetVolumeInformation and user32's
+ * SetWindowDisplayAffinity (signatures as declared in
  * src/SerialPortWinApi.cs, src/UIFrame/Utils/HardDiskVal.cs and src/UIFrame/Utils/ScreenShotProtect.cs).
  * Done with POSIX calls: a handle is a file descriptor, a comm state is the tty's termios, a volume
  * serial comes from statvfs. Mono loads it through Common.dll.config (dllmap). Build:
@@ -12,14 +12,10 @@
 #include <fcntl.h>
 #include <poll.h>
 #include <stdint.h>
-#include <stdio.h>
-#include <stdlib.h>
 #include <string.h>
-#include <strings.h>
 #include <sys/ioctl.h>
 #include <sys/statvfs.h>
 #include <termios.h>
-#include <time.h>
 #include <unistd.h>
 
 typedef struct
@@ -31,16 +27,10 @@ typedef struct
     uint16_t wReserved1;
 } DCB;
 
-typedef struct
-{
-    uint32_t ReadIntervalTimeout, ReadTotalTimeoutMultiplier, ReadTotalTimeoutConstant;
-    uint32_t WriteTotalTimeoutMultiplier, WriteTotalTimeoutConstant;
-} COMMTIMEOUTS;
-
-#define MAXDWORD 0xFFFFFFFFu
 #define GENERIC_READ 0x80000000u
 #define GENERIC_WRITE 0x40000000u
 #define MAX_HANDLES 1024
+#define FIRST_BYTE_MS 1000
 /* DCB.Flags bits (same positions as SerialPortWinTool.NativeMethods) */
 #define F_PARITY (1u << 1)
 #define F_OUTXCTSFLOW (1u << 2)
@@ -49,47 +39,16 @@ typedef struct
 #define DTR_CONTROL(f) (((f) >> 4) & 3u)
 #define RTS_CONTROL(f) (((f) >> 12) & 3u)
 
-static __thread uint32_t last_error;
-/* A new handle returns what has arrived, waiting up to a second for the first byte. */
-static const COMMTIMEOUTS default_timeouts = { MAXDWORD, MAXDWORD, 1000, 0, 0 };
-static COMMTIMEOUTS timeouts[MAX_HANDLES];
-
-static int fail(uint32_t code)
-{
-    last_error = code;
-    return 0;
-}
-
-/* errno to the nearest Win32 error code */
-static int fail_errno(void)
-{
-    switch (errno)
-    {
-    case ENOENT: case ENXIO: case ENODEV: return fail(2);   /* ERROR_FILE_NOT_FOUND */
-    case ENOTDIR: return fail(3);                           /* ERROR_PATH_NOT_FOUND */
-    case EACCES: case EPERM: return fail(5);                /* ERROR_ACCESS_DENIED */
-    case EBADF: return fail(6);                             /* ERROR_INVALID_HANDLE */
-    case EBUSY: return fail(32);                            /* ERROR_SHARING_VIOLATION */
-    case EINVAL: return fail(87);                           /* ERROR_INVALID_PARAMETER */
-    default: return fail(31);                               /* ERROR_GEN_FAILURE */
-    }
-}
-
 static int handle_fd(intptr_t h)
 {
     return (h > 0 && h < MAX_HANDLES && fcntl((int)h, F_GETFD) != -1) ? (int)h : -1;
-}
-
-uint32_t GetLastError(void)
-{
-    return last_error;
 }
 
 intptr_t CreateFile(const char *name, uint32_t access, uint32_t share, void *security, uint32_t disposition,
                     uint32_t flags, intptr_t templ)
 {
     int mode = (access & GENERIC_READ) && (access & GENERIC_WRITE) ? O_RDWR : (access & GENERIC_WRITE) ? O_WRONLY : O_RDONLY;
-    int fd = name ? open(name, mode | O_NOCTTY) : (errno = ENOENT, -1);
+    int fd = name ? open(name, mode | O_NOCTTY) : -1;
     if (fd == 0)
     {
         /* 0 is the managed side's "closed" value */
@@ -101,19 +60,14 @@ intptr_t CreateFile(const char *name, uint32_t access, uint32_t share, void *sec
         if (fd >= MAX_HANDLES)
         {
             close(fd);
-            errno = EMFILE;
         }
-        fail_errno();
         return -1;
     }
     if (share == 0 && isatty(fd) && ioctl(fd, TIOCEXCL) == -1)
     {
-        fail_errno();
         close(fd);
         return -1;
     }
-    timeouts[fd] = default_timeouts;
-    last_error = 0;
     return fd;
 }
 
@@ -122,23 +76,13 @@ int CloseHandle(intptr_t h)
     int fd = handle_fd(h);
     if (fd < 0)
     {
-        return fail(6);
+        return 0;
     }
     if (isatty(fd))
     {
         ioctl(fd, TIOCNXCL);
     }
-    return close(fd) == 0 ? 1 : fail_errno();
-}
-
-int SetupComm(intptr_t h, int in_queue, int out_queue)
-{
-    /* The kernel sizes tty queues itself; only the handle is checked. */
-    if (handle_fd(h) < 0)
-    {
-        return fail(6);
-    }
-    return in_queue < 0 || out_queue < 0 ? fail(87) : 1;
+    return close(fd) == 0;
 }
 
 static const struct { uint32_t rate; speed_t speed; } speeds[] = {
@@ -153,11 +97,11 @@ int GetCommState(intptr_t h, DCB *dcb)
     int fd = handle_fd(h), lines = 0;
     if (fd < 0)
     {
-        return fail(6);
+        return 0;
     }
     if (tcgetattr(fd, &t) == -1)
     {
-        return fail_errno();
+        return 0;
     }
     memset(dcb, 0, sizeof(DCB));
     dcb->DCBlength = sizeof(DCB);
@@ -191,7 +135,6 @@ int GetCommState(intptr_t h, DCB *dcb)
     dcb->XoffChar = (char)t.c_cc[VSTOP];
     dcb->XonLim = 2048;
     dcb->XoffLim = 512;
-    last_error = 0;
     return 1;
 }
 
@@ -212,7 +155,7 @@ int SetCommState(intptr_t h, DCB *dcb)
     speed_t sp = 0;
     if (fd < 0)
     {
-        return fail(6);
+        return 0;
     }
     for (size_t i = 0; i < sizeof(speeds) / sizeof(speeds[0]); i++)
     {
@@ -225,11 +168,11 @@ int SetCommState(intptr_t h, DCB *dcb)
     if (sp == 0 || dcb->ByteSize < 5 || dcb->ByteSize > 8 || dcb->Parity > 4 || dcb->StopBits > 2
         || (dcb->StopBits == 1 && dcb->ByteSize != 5) || (dcb->StopBits == 2 && dcb->ByteSize == 5))
     {
-        return fail(87);
+        return 0;
     }
     if (tcgetattr(fd, &t) == -1)
     {
-        return fail_errno();
+        return 0;
     }
     cfmakeraw(&t);
     cfsetispeed(&t, sp);
@@ -249,120 +192,34 @@ int SetCommState(intptr_t h, DCB *dcb)
         t.c_cc[VSTART] = (cc_t)dcb->XonChar;
         t.c_cc[VSTOP] = (cc_t)dcb->XoffChar;
     }
-    /* reads never block in the driver; ReadFile waits with poll by the handle's timeouts */
+    /* reads never block in the driver; ReadFile waits with poll */
     t.c_cc[VMIN] = 0;
     t.c_cc[VTIME] = 0;
     if (tcsetattr(fd, TCSANOW, &t) == -1)
     {
-        return fail_errno();
+        return 0;
     }
     if (!set_line(fd, TIOCM_DTR, DTR_CONTROL(dcb->Flags) == 1) || (RTS_CONTROL(dcb->Flags) != 2 && !set_line(fd, TIOCM_RTS, RTS_CONTROL(dcb->Flags) == 1)))
     {
-        return fail_errno();
+        return 0;
     }
-    last_error = 0;
     return 1;
 }
 
-/* "baud=9600 parity=N data=8 stop=1" or the older "9600,n,8,1" */
-int BuildCommDCB(const char *def, DCB *dcb)
+/* Waits for input on fd for at most ms: 1 ready, 0 timed out, -1 error. */
+static int wait_input(int fd, int ms)
 {
-    char buf[128], *save = NULL, *tok;
-    unsigned long baud = dcb->BaudRate, data = dcb->ByteSize;
-    char parity = 0;
-    double stop = -1;
-    int n = 0;
-    if (!def || strlen(def) >= sizeof(buf))
-    {
-        return fail(87);
-    }
-    strcpy(buf, def);
-    if (!strchr(buf, '='))
-    {
-        for (tok = strtok_r(buf, ", :", &save); tok; tok = strtok_r(NULL, ", :", &save), n++)
-        {
-            if (n == 0) baud = strtoul(tok, NULL, 10);
-            else if (n == 1) parity = tok[0];
-            else if (n == 2) data = strtoul(tok, NULL, 10);
-            else if (n == 3) stop = atof(tok);
-        }
-    }
-    else
-    {
-        for (tok = strtok_r(buf, " ", &save); tok; tok = strtok_r(NULL, " ", &save))
-        {
-            char *v = strchr(tok, '=');
-            if (!v) return fail(87);
-            *v++ = 0;
-            if (!strcasecmp(tok, "baud")) baud = strtoul(v, NULL, 10);
-            else if (!strcasecmp(tok, "parity")) parity = v[0];
-            else if (!strcasecmp(tok, "data")) data = strtoul(v, NULL, 10);
-            else if (!strcasecmp(tok, "stop")) stop = atof(v);
-            else if (strcasecmp(tok, "to") && strcasecmp(tok, "xon") && strcasecmp(tok, "odsr") && strcasecmp(tok, "octs")
-                     && strcasecmp(tok, "dtr") && strcasecmp(tok, "rts") && strcasecmp(tok, "idsr")) return fail(87);
-        }
-    }
-    const char *p = parity ? strchr("noems", parity | 0x20) : "n";
-    if (!p || !*p || data < 4 || data > 8 || (stop != -1 && stop != 1 && stop != 1.5 && stop != 2))
-    {
-        return fail(87);
-    }
-    dcb->BaudRate = (uint32_t)baud;
-    dcb->ByteSize = (uint8_t)data;
-    if (parity)
-    {
-        dcb->Parity = (uint8_t)(p - "noems");
-    }
-    dcb->StopBits = stop == 2 ? 2 : stop == 1.5 ? 1 : 0;
-    last_error = 0;
-    return 1;
-}
-
-int GetCommTimeouts(intptr_t h, COMMTIMEOUTS *t)
-{
-    int fd = handle_fd(h);
-    if (fd < 0)
-    {
-        return fail(6);
-    }
-    *t = timeouts[fd];
-    return 1;
-}
-
-int SetCommTimeouts(intptr_t h, COMMTIMEOUTS *t)
-{
-    int fd = handle_fd(h);
-    if (fd < 0)
-    {
-        return fail(6);
-    }
-    if (t->ReadIntervalTimeout == MAXDWORD && t->ReadTotalTimeoutMultiplier == MAXDWORD && t->ReadTotalTimeoutConstant == MAXDWORD)
-    {
-        return fail(87);
-    }
-    timeouts[fd] = *t;
-    return 1;
-}
-
-static int64_t now_ms(void)
-{
-    struct timespec ts;
-    clock_gettime(CLOCK_MONOTONIC, &ts);
-    return (int64_t)ts.tv_sec * 1000 + ts.tv_nsec / 1000000;
-}
-
-/* Waits for fd to be ready for ev for at most ms (-1: no limit): 1 ready, 0 timed out, -1 error. */
-static int wait_fd(int fd, short ev, int64_t ms)
-{
-    struct pollfd p = { fd, ev, 0 };
+    struct pollfd p = { fd, POLLIN, 0 };
     int r;
     do
     {
-        r = poll(&p, 1, ms < 0 ? -1 : ms > 0x7FFFFFFF ? 0x7FFFFFFF : (int)ms);
+        r = poll(&p, 1, ms);
     } while (r == -1 && errno == EINTR);
     return r;
 }
 
+/* As Win32 with the timeouts MAXDWORD/MAXDWORD/1000: waits up to a second for the first byte, then
+   returns what has arrived. */
 int ReadFile(intptr_t h, uint8_t *buf, uint32_t n, uint32_t *nread, void *overlapped)
 {
     int fd = handle_fd(h);
@@ -373,32 +230,11 @@ int ReadFile(intptr_t h, uint8_t *buf, uint32_t n, uint32_t *nread, void *overla
     }
     if (fd < 0)
     {
-        return fail(6);
+        return 0;
     }
-    COMMTIMEOUTS t = timeouts[fd];
-    /* Win32 timeout rules: MAXDWORD/0/0 returns at once with what has arrived; MAXDWORD/MAXDWORD/c
-       waits up to c for the first byte; otherwise the total limit is multiplier*n+constant (0: none)
-       and, once bytes came, the interval limit between bytes (0: none). */
-    int immediate = t.ReadIntervalTimeout == MAXDWORD && t.ReadTotalTimeoutMultiplier == 0 && t.ReadTotalTimeoutConstant == 0;
-    int first_only = t.ReadIntervalTimeout == MAXDWORD && t.ReadTotalTimeoutMultiplier == MAXDWORD;
-    int64_t total = first_only ? t.ReadTotalTimeoutConstant : (int64_t)t.ReadTotalTimeoutMultiplier * n + t.ReadTotalTimeoutConstant;
-    int64_t deadline = total ? now_ms() + total : -1;
     while (got < n)
     {
-        int64_t wait = deadline < 0 ? -1 : deadline - now_ms();
-        if (wait < 0 && deadline >= 0)
-        {
-            wait = 0;
-        }
-        if (immediate || (first_only && got > 0))
-        {
-            wait = 0;
-        }
-        else if (got > 0 && t.ReadIntervalTimeout && (wait < 0 || wait > t.ReadIntervalTimeout))
-        {
-            wait = t.ReadIntervalTimeout;
-        }
-        int r = wait_fd(fd, POLLIN, wait);
+        int r = wait_input(fd, got > 0 ? 0 : FIRST_BYTE_MS);
         if (r == 0)
         {
             break;
@@ -414,7 +250,7 @@ int ReadFile(intptr_t h, uint8_t *buf, uint32_t n, uint32_t *nread, void *overla
             {
                 *nread = got;
             }
-            return fail_errno();
+            return 0;
         }
         if (k == 0)
         {
@@ -430,7 +266,6 @@ int ReadFile(intptr_t h, uint8_t *buf, uint32_t n, uint32_t *nread, void *overla
     {
         *nread = got;
     }
-    last_error = 0;
     return 1;
 }
 
@@ -444,25 +279,12 @@ int WriteFile(intptr_t h, const uint8_t *buf, uint32_t n, uint32_t *written, voi
     }
     if (fd < 0)
     {
-        return fail(6);
+        return 0;
     }
-    COMMTIMEOUTS t = timeouts[fd];
-    int64_t total = (int64_t)t.WriteTotalTimeoutMultiplier * n + t.WriteTotalTimeoutConstant;
-    int64_t deadline = total ? now_ms() + total : -1;
     while (done < n)
     {
-        int64_t wait = deadline < 0 ? -1 : deadline - now_ms();
-        int r = wait_fd(fd, POLLOUT, deadline >= 0 && wait < 0 ? 0 : wait);
-        if (r == 0)
-        {
-            if (written)
-            {
-                *written = done;
-            }
-            return fail(1460); /* ERROR_TIMEOUT */
-        }
-        ssize_t k = r < 0 ? -1 : write(fd, buf + done, n - done);
-        if (k < 0 && (errno == EAGAIN || errno == EINTR))
+        ssize_t k = write(fd, buf + done, n - done);
+        if (k < 0 && errno == EINTR)
         {
             continue;
         }
@@ -472,7 +294,7 @@ int WriteFile(intptr_t h, const uint8_t *buf, uint32_t n, uint32_t *written, voi
             {
                 *written = done;
             }
-            return fail_errno();
+            return 0;
         }
         done += (uint32_t)k;
     }
@@ -484,7 +306,6 @@ int WriteFile(intptr_t h, const uint8_t *buf, uint32_t n, uint32_t *written, voi
     {
         *written = done;
     }
-    last_error = 0;
     return 1;
 }
 
@@ -497,19 +318,19 @@ int GetVolumeInformation(const char *root, char *vol_name, int vol_name_size, in
     const char *path = root;
     if (!root)
     {
-        return fail(3);
+        return 0;
     }
     if (((root[0] | 0x20) >= 'a' && (root[0] | 0x20) <= 'z') && root[1] == ':')
     {
         if ((root[0] | 0x20) != 'c' || (root[2] && root[2] != '\\' && root[2] != '/') || (root[2] && root[3]))
         {
-            return fail(3);
+            return 0;
         }
         path = "/";
     }
     if (statvfs(path, &st) == -1)
     {
-        return fail_errno();
+        return 0;
     }
     if (serial)
     {
@@ -524,7 +345,6 @@ int GetVolumeInformation(const char *root, char *vol_name, int vol_name_size, in
     {
         fs_name[0] = 0;
     }
-    last_error = 0;
     return 1;
 }
 
@@ -534,12 +354,11 @@ uint32_t SetWindowDisplayAffinity(intptr_t hwnd, uint32_t affinity)
 {
     if (hwnd == 0)
     {
-        return fail(1400); /* ERROR_INVALID_WINDOW_HANDLE */
+        return 0;
     }
     if (affinity != 0 && affinity != 1 && affinity != 0x11)
     {
-        return fail(87);
+        return 0;
     }
-    last_error = 0;
     return 1;
 }

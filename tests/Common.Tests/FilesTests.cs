@@ -14,7 +14,7 @@ using SharpZip = Common.UIFrame.Utils.ZipHelper;
 namespace Common.Tests
 {
     /// <summary>
-    /// Jobs 21-26: archives, file types, plot files, images, RSA. Each test works in its own temp folder.
+    /// ZipFileManager, compress, FileType, PltHelper2/PltImageHelper, imgHelper and RSAHelper. Each test works in its own temp folder.
     /// </summary>
     public class FilesTests : IDisposable
     {

@@ -12,7 +12,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// Jobs 35 and 36 over a pty pair from socat: the library opens one end, the test holds the other.
+    /// SerialPortTool, SerialPortWinApi and SerialPortWinTool over a pty pair from socat: the library opens one end, the test holds the other.
     /// </summary>
     public class SerialPortTests : IDisposable
     {

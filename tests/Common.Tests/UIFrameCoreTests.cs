@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Common.ApiCore;
 using Common.UIFrame.Command;
 using Common.UIFrame.Control.List;
 using Common.UIFrame.Flow;

@@ -1,6 +1,7 @@
 using System;
+using Common.UIFrame.Command;
 
-namespace Common.UIFrame.Command;
+namespace Common.ApiCore;
 
 /// <summary>
 /// DelegateCommand whose parameter is cast to T before the action runs.

@@ -8,7 +8,7 @@
 
 #endregion
 
-using Common.UIFrame.Command;
+using Common.ApiCore;
 using Common.UIFrame.Rule;
 using LangRD.Language;
 using System.Collections;
