@@ -307,26 +307,29 @@ namespace Common.App
                     _resourceBytes = new ConcurrentDictionary<string, byte[]>();
                 }
 
-                if (_resourceBytes.TryGetValue(path, out byte[] bytes))
-                {
-                    return bytes;
-                }
-
+                // The build stores a resource under its path without the leading '/', in lower case.
+                var key = path.Substring(1).ToLowerInvariant();
+                var assembly = Assembly.GetExecutingAssembly();
                 if (assemblyPath != null)
                 {
                     // Example: assemblyPath "/MyLib" becomes "MyLib;", and path "/img/a.png"
-                    // becomes "MyLib;component/img/a.png". Because path always starts with '/'
-                    // here, the ternary adds nothing.
+                    // becomes "MyLib;component/img/a.png", the cache key; the resources are those
+                    // of MyLib. Because path always starts with '/' here, the ternary adds nothing.
                     if (assemblyPath.Length > 0 && assemblyPath[0] == '/')
                         assemblyPath = assemblyPath.Substring(1);
                     if (assemblyPath.Length > 0 && assemblyPath[assemblyPath.Length - 1] != ';')
                         assemblyPath += ';';
                     path = assemblyPath + "component" + (path.StartsWith("/") ? "" : "/") + path;
+                    assembly = Assembly.Load(assemblyPath.TrimEnd(';'));
                 }
 
-                // Resource sets are tried in this order and the first one holding the key wins.
-                // Names are built from the assembly containing this code, whatever assemblyPath
-                // says.
+                if (_resourceBytes.TryGetValue(path, out byte[] bytes))
+                {
+                    return bytes;
+                }
+
+                // Resource sets (the assembly's manifest resources "<assembly name><item>") are tried
+                // in this order, a missing one is skipped, and the first one holding the key wins.
                 var infos = new string[]
                 {
                     ".resources",
@@ -337,10 +340,12 @@ namespace Common.App
 
                 foreach (var item in infos)
                 {
-                    var manager = new ResourceManager(Assembly.GetExecutingAssembly().GetName().Name + item, Assembly.GetExecutingAssembly());
+                    var resources = assembly.GetManifestResourceStream(assembly.GetName().Name + item);
+                    if (resources == null) continue;
+                    var manager = new ResourceSet(resources);
                     // Entries not stored as an UnmanagedMemoryStream come back null and are
                     // skipped like missing ones.
-                    using (Stream str = manager.GetObject(path) as UnmanagedMemoryStream)
+                    using (Stream str = manager.GetObject(key) as UnmanagedMemoryStream)
                     {
                         if (str == null) continue;
                         byte[] imageData = new byte[str.Length];
@@ -376,11 +381,8 @@ namespace Common.App
                     _resourceImages = new ConcurrentDictionary<string, BitmapImage>();
                 }
 
-                if (_resourceImages.TryGetValue(path, out BitmapImage bitmapImage))
-                {
-                    return bitmapImage;
-                }
-
+                var key = path.Substring(1).ToLowerInvariant();
+                var assembly = Assembly.GetExecutingAssembly();
                 if (assemblyPath != null)
                 {
                     if (assemblyPath.Length > 0 && assemblyPath[0] == '/')
@@ -388,6 +390,12 @@ namespace Common.App
                     if (assemblyPath.Length > 0 && assemblyPath[assemblyPath.Length - 1] != ';')
                         assemblyPath += ';';
                     path = assemblyPath + "component" + (path.StartsWith("/") ? "" : "/") + path;
+                    assembly = Assembly.Load(assemblyPath.TrimEnd(';'));
+                }
+
+                if (_resourceImages.TryGetValue(path, out BitmapImage bitmapImage))
+                {
+                    return bitmapImage;
                 }
 
                 var infos = new string[]
@@ -400,8 +408,10 @@ namespace Common.App
 
                 foreach (var item in infos)
                 {
-                    var manager = new ResourceManager(Assembly.GetExecutingAssembly().GetName().Name + item, Assembly.GetExecutingAssembly());
-                    using (Stream str = manager.GetObject(path) as UnmanagedMemoryStream)
+                    var resources = assembly.GetManifestResourceStream(assembly.GetName().Name + item);
+                    if (resources == null) continue;
+                    var manager = new ResourceSet(resources);
+                    using (Stream str = manager.GetObject(key) as UnmanagedMemoryStream)
                     {
                         if (str is null) continue;
 
@@ -443,11 +453,8 @@ namespace Common.App
                 _resourceImages = new ConcurrentDictionary<string, BitmapImage>();
             }
 
-            if (_resourceImages.TryGetValue(path, out BitmapImage bd))
-            {
-                return;
-            }
-
+            var key = path.Substring(1).ToLowerInvariant();
+            var assembly = Assembly.GetExecutingAssembly();
             if (assemblyPath != null)
             {
                 if (assemblyPath.Length > 0 && assemblyPath[0] == '/')
@@ -455,6 +462,12 @@ namespace Common.App
                 if (assemblyPath.Length > 0 && assemblyPath[assemblyPath.Length - 1] != ';')
                     assemblyPath += ';';
                 path = assemblyPath + "component" + (path.StartsWith("/") ? "" : "/") + path;
+                assembly = Assembly.Load(assemblyPath.TrimEnd(';'));
+            }
+
+            if (_resourceImages.TryGetValue(path, out BitmapImage bd))
+            {
+                return;
             }
 
             var infos = new string[]
@@ -467,8 +480,10 @@ namespace Common.App
 
             foreach (var item in infos)
             {
-                var manager = new ResourceManager(Assembly.GetExecutingAssembly().GetName().Name + item, Assembly.GetExecutingAssembly());
-                using (Stream str = manager.GetObject(path) as UnmanagedMemoryStream)
+                var resources = assembly.GetManifestResourceStream(assembly.GetName().Name + item);
+                if (resources == null) continue;
+                var manager = new ResourceSet(resources);
+                using (Stream str = manager.GetObject(key) as UnmanagedMemoryStream)
                 {
                     if (str is null)
                     {

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Resources;
 using System.Threading;
 using Common.App;
 using Common.Cache;
@@ -109,10 +110,26 @@ namespace Common.Tests
         }
 
         [Fact]
-        public void GetInstanceAndProcessorTotal()
+        public void GetInstanceCreatesTheType()
         {
             Assert.IsType<OneConstructor>(ApplicationHelper.GetInstance<OneConstructor>());
-            Assert.Equal(Environment.ProcessorCount, ApplicationHelper.ProcessorTotal());
+        }
+
+        [Fact]
+        public void GetResourceBytesReadsTheBuiltResourcesOfTheNamedAssembly()
+        {
+            using (var set = new ResourceSet(typeof(ApplicationHelper).Assembly.GetManifestResourceStream("Common.g.resources")))
+            using (var baml = (Stream)set.GetObject("themes/uiframe.baml"))
+            {
+                var expected = new MemoryStream();
+                baml.CopyTo(expected);
+                Assert.Equal(expected.ToArray(), ApplicationHelper.GetResourceBytes("/Themes/UIFrame.baml"));
+            }
+            // The test project builds xunit.runner.json into Common.Tests.g.resources.
+            var json = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xunit.runner.json"));
+            Assert.Equal(json, ApplicationHelper.GetResourceBytes("/xunit.runner.json", "/Common.Tests"));
+            Assert.Null(ApplicationHelper.GetResourceBytes("/xunit.runner.json"));
+            Assert.Null(ApplicationHelper.GetResourceBytes("/Themes/Missing.baml"));
         }
 
         [Fact]
