@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
@@ -70,6 +71,7 @@ namespace Common.UIFrame.Behavior
             //绑定事件
             this.AssociatedObject.SizeChanged += this.OnSizeChanged;
             this.AssociatedObject.Loaded += this.OnLoaded;
+            DependencyPropertyDescriptor.FromProperty(TextBlock.TextProperty, typeof(TextBlock)).AddValueChanged(this.AssociatedObject, this.OnTextChanged);
         }
 
         /// <summary>
@@ -79,6 +81,7 @@ namespace Common.UIFrame.Behavior
         {
             this.AssociatedObject.SizeChanged -= this.OnSizeChanged;
             this.AssociatedObject.Loaded -= this.OnLoaded;
+            DependencyPropertyDescriptor.FromProperty(TextBlock.TextProperty, typeof(TextBlock)).RemoveValueChanged(this.AssociatedObject, this.OnTextChanged);
         }
 
         /// <summary>

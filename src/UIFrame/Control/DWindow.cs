@@ -254,8 +254,33 @@ namespace Common.UIFrame.Control
             }
         }
 
+        /// <summary>
+        /// A Border marked True in a DWindow (its template or content) gets a MaximizedWindowFixer.
+        /// A Border not yet in its window (one in a template) gets it once loaded.
+        /// </summary>
         private static void OnMaximizedElementChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            if (d is Border border && (bool)e.NewValue)
+            {
+                if (Window.GetWindow(border) is DWindow window)
+                {
+                    new MaximizedWindowFixer(window, border);
+                }
+                else
+                {
+                    border.Loaded += MaximizedElement_Loaded;
+                }
+            }
+        }
+
+        private static void MaximizedElement_Loaded(object sender, RoutedEventArgs e)
+        {
+            Border border = (Border)sender;
+            border.Loaded -= MaximizedElement_Loaded;
+            if (Window.GetWindow(border) is DWindow window)
+            {
+                new MaximizedWindowFixer(window, border);
+            }
         }
 
         private static void OnUseResizeBorderChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -476,11 +501,6 @@ namespace Common.UIFrame.Control
         {
             
             base.OnApplyTemplate();
-            // A template with a PART_Border keeps it inside the screen while maximised.
-            if (GetTemplateChild("PART_Border") is Border border)
-            {
-                new MaximizedWindowFixer(this, border);
-            }
         }
 
         protected override void OnStateChanged(EventArgs e)

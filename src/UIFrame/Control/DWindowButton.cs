@@ -52,8 +52,8 @@ public class DWindowButton : DButton
     {
         // Makes the theme style keyed on DWindowButton apply instead of the one for DButton.
         DefaultStyleKeyProperty.OverrideMetadata(typeof(DWindowButton), new FrameworkPropertyMetadata(typeof(DWindowButton)));
-        // A property-changed callback does not run for the default value. A button left at Zoom
-        // never calls OnMoldChanged and keeps whatever Data its style supplies.
+        // A property-changed callback does not run for the default value, so a button left at Zoom
+        // gets its Data from DWindowButton_Loaded.
         MoldProperty = DependencyProperty.Register("Mold", typeof(DWindowButtonMold), typeof(DWindowButton), new PropertyMetadata(DWindowButtonMold.Zoom, OnDWindowButtonMoldChanged));
         StatusProperty = DependencyProperty.Register("Status", typeof(DWindowButtonStatus), typeof(DWindowButton), new UIPropertyMetadata(DWindowButtonStatus.Normal));
     }
@@ -63,9 +63,29 @@ public class DWindowButton : DButton
         Loaded += DWindowButton_Loaded;
     }
 
+    /// <summary>
+    /// Acts on the button's window as its Mold shows: Max maximises, Zoom (the restore glyph)
+    /// restores, Close closes. Drop, Open and Setting stay plain clicks.
+    /// </summary>
     protected override void OnClick()
     {
         base.OnClick();
+        if (_windown == null)
+        {
+            return;
+        }
+        switch (Mold)
+        {
+            case DWindowButtonMold.Max:
+                WindowUtils.Maximize(_windown);
+                break;
+            case DWindowButtonMold.Zoom:
+                WindowUtils.Restore(_windown);
+                break;
+            case DWindowButtonMold.Close:
+                _windown.Close();
+                break;
+        }
     }
 
     private void DWindowButton_Loaded(object sender, RoutedEventArgs e)
@@ -74,7 +94,9 @@ public class DWindowButton : DButton
         if (_windown != null)
         {
             _windown.StateChanged += _windown_StateChanged;
+            _windown_StateChanged(_windown, EventArgs.Empty);
         }
+        OnMoldChanged(Mold);
     }
 
     private void _windown_StateChanged(object sender, EventArgs e)
@@ -86,6 +108,11 @@ public class DWindowButton : DButton
         else
         {
             base.Content = "逼";
+        }
+        // The maximise button shows Zoom (restore) while the window is maximised, Max otherwise.
+        if (Mold == DWindowButtonMold.Max || Mold == DWindowButtonMold.Zoom)
+        {
+            Mold = _windown.WindowState == WindowState.Maximized ? DWindowButtonMold.Zoom : DWindowButtonMold.Max;
         }
     }
 

@@ -25,6 +25,11 @@ internal sealed class MaximizedWindowFixer
         oldThickness = border.Padding;
         window.Loaded += LoadedHandler;
         window.StateChanged += StateChangedHandler;
+        // A fixer made once its border has loaded comes after the window's Loaded, so it checks now.
+        if (window.IsLoaded)
+        {
+            LoadedHandler(window, null);
+        }
     }
 
     private void LoadedHandler(object sender, RoutedEventArgs e)

@@ -16,27 +16,38 @@ namespace Common.UIFrame.Utils
         /// XAML bindings will not reach them.
         /// </summary>
         public static readonly DependencyProperty PwdTextProperty = DependencyProperty.Register( "Password", typeof(string), typeof(PasswordBoxEx), new PropertyMetadata(OnPwdTextChanged));
-        public static readonly DependencyProperty PwdCharProperty = DependencyProperty.Register("PasswordChar", typeof(string), typeof(PasswordBoxEx), new PropertyMetadata(OnPwdCharChanged));
-
-        private bool ChangeToPwd = false;
+        public static readonly DependencyProperty PwdCharProperty = DependencyProperty.Register("PasswordChar", typeof(string), typeof(PasswordBoxEx), new PropertyMetadata("*", OnPwdCharChanged));
 
         [MethodImpl(MethodImplOptions.NoInlining)]
 protected override void OnTextInput(TextCompositionEventArgs e)
         {
-            // The flag is set before the base call so OnPwdTextChanged knows the change came from
-            // typing; that handler clears it.
-            this.ChangeToPwd = true;
-            base.OnTextInput(e);
-
-            if (this.Text.Length > 0)
+            // Control characters (Enter, Escape) are left to the TextBox, which drops them.
+            if (e.Text.Length == 0 || char.IsControl(e.Text, 0))
             {
-                // After the base call, Text holds the typed character, so this branch runs for any
-                // non-empty input and stops further routing.
-                e.Handled = true;
-
-                this.Text = SetPwdString(e.Text);
-                this.SelectionStart = base.Text.Length;
+                base.OnTextInput(e);
+                return;
             }
+            // Typed text goes into Password at the caret (OnPwdTextChanged masks it), the caret
+            // after it.
+            e.Handled = true;
+            int caret = base.SelectionStart + e.Text.Length;
+            this.Password = SetPwdString(e.Text);
+            this.SelectionStart = caret;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            // The TextBox deletes on the Backspace key itself, so it never reaches OnTextInput:
+            // it removes the character of Password before the caret.
+            if (e.Key == Key.Back)
+            {
+                e.Handled = true;
+                int caret = base.SelectionStart > 0 ? base.SelectionStart - 1 : 0;
+                this.Password = SetPwdString("\b");
+                this.SelectionStart = caret;
+            }
+            base.OnPreviewKeyDown(e);
         }
 
          [MethodImpl(MethodImplOptions.NoInlining)]
@@ -44,30 +55,29 @@ private static void OnPwdTextChanged(DependencyObject d, DependencyPropertyChang
         {
             PasswordBoxEx passwordbox = (PasswordBoxEx)d;
 
-            if (passwordbox.ChangeToPwd == true)
-            {
-                passwordbox.ChangeToPwd = false;
-                passwordbox.Text = e.NewValue.ToString();
-            }
+            // One PasswordChar per character of Password, however Password was set. Setting Text
+            // moves the caret to the end (OnTextChanged), so it is put back where it was.
+            int caret = passwordbox.SelectionStart;
+            passwordbox.Text = new string(passwordbox.PasswordChar[0], (passwordbox.Password ?? string.Empty).Length);
+            passwordbox.SelectionStart = caret;
         }
 
 private static void OnPwdCharChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            OnPwdTextChanged(d, e);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
 private string SetPwdString(string value)
         {
-            string ResultStr = this.Password;
+            string ResultStr = this.Password ?? string.Empty;
             // Inside a character class, \b means backspace (U+0008), not a word boundary.
             if (!Regex.Match(value, "[\b]", RegexOptions.Singleline).Success)
             {
-                // Password must be non-null here, since Insert and Remove are called on it.
                 ResultStr = ResultStr.Insert(base.SelectionStart, value);
             }
             else
             {
-                this.ChangeToPwd = false;
                 // A backspace with the caret at position 0 removes nothing.
                 if(base.SelectionStart > 0)
                     ResultStr = ResultStr.Remove(base.SelectionStart - 1, 1);
