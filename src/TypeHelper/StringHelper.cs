@@ -198,24 +198,11 @@ namespace Common.TypeHelper
             // len counts bytes, not characters; text that already fits is returned unchanged.
             if (stringByte.Count > len)
             {
-                //判断是否这最后两字是汉字否则出现乱码
-                while (true)
-                {
-                    // If both bytes before the cut are above 127, one more byte is dropped: "中文"
-                    // is 6 UTF-8 bytes, and len 4 becomes 3, which gives "中".
-                    if (len > 1 && stringByte[len - 1] > 127 && stringByte[len - 2] > 127)
-                    {
-                        len -= 1;
-                        break;
-                    }
-                    else
-                    {
-                        break;
-                    }
-                }
                 //截取一个长度的字符串
                 stringByte = stringByte.Skip(startIndex).Take(len).ToList();
-                str = encoding.GetString(stringByte.ToArray());
+                //末尾不完整的字（按所用编码）留在解码器中不输出，否则出现乱码
+                char[] chars = new char[encoding.GetMaxCharCount(stringByte.Count)];
+                str = new string(chars, 0, encoding.GetDecoder().GetChars(stringByte.ToArray(), 0, stringByte.Count, chars, 0, false));
             }
 
             return str;

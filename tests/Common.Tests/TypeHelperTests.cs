@@ -86,6 +86,9 @@ namespace Common.Tests
             Assert.Equal("中", StringHelper.CutByteString("中文", 4));
             Assert.Equal("ab", StringHelper.CutByteString("abc", 2));
             Assert.Equal("abc", StringHelper.CutByteString("abc", 5, Encoding.ASCII));
+            Assert.Equal("汉字", StringHelper.CutByteString("汉字ab", 6));
+            Assert.Equal("汉字", StringHelper.CutByteString("a汉字b", 1, 6));
+            Assert.Equal("a汉", StringHelper.CutByteString("a汉字", 3, Encoding.GetEncoding("GB2312")));
         }
 
         [Fact]
