@@ -29,7 +29,7 @@ namespace Common.Feature
             // 6 to 20 characters of anything. The lookaheads reject strings made up only of
             // digits, only of lowercase letters, only of uppercase letters, or only of characters
             // outside that class.
-            string pattern = @"^(?![0-9]+$)(?![a-z]+$)(?![A-Z]+$)(?!([^(0-9a-zA-Z)])+$).{6,20}$";
+            string pattern = @"^(?![0-9]+$)(?![a-z]+$)(?![A-Z]+$)(?!([^0-9a-zA-Z])+$).{6,20}$";
             return Regex.IsMatch(str, pattern);
         }
         /// <summary>
@@ -47,7 +47,7 @@ namespace Common.Feature
             {
             
                 default:
-                    pattern = @"^1(3[0-9]|4[5,7]|5[0,1,2,3,5,6,7,8,9]|66|7[0-8]|8[0-9]|9[8,9])\d{8}$";
+                    pattern = @"^1(3[0-9]|4[57]|5[012356789]|66|7[0-8]|8[0-9]|9[89])\d{8}$";
                     break;
             };
            
@@ -83,7 +83,7 @@ namespace Common.Feature
         {
             // The conditional requires a closing brace only when an opening brace matched. Hyphens
             // between the groups are optional.
-            string pattern = @"(?i)^(\{){0,1}[0-9A-Z]{8}-*([0-9A-Z]{4}-*){3}[0-9A-Z]{12}(?(1)\}|)$";
+            string pattern = @"(?i)^(\{){0,1}[0-9A-F]{8}-*([0-9A-F]{4}-*){3}[0-9A-F]{12}(?(1)\}|)$";
             return Regex.IsMatch(str, pattern);
         }
       

@@ -59,13 +59,16 @@ namespace Common.Tests
             Assert.False("us".IsUserName());
             Assert.True("abc123".IsPassword());
             Assert.False("123456".IsPassword());
+            Assert.False("((((((".IsPassword());
             Assert.True("13812345678".IsMobile());
             Assert.False("23812345678".IsMobile());
+            Assert.False("14,12345678".IsMobile());
             Assert.True("a.b@example.com".IsEmail());
             Assert.False("a@b".IsEmail());
             Assert.True(new string('a', 32).IsMD5());
             Assert.True(("{" + Guid.NewGuid() + "}").IsGUID());
             Assert.False(("{" + Guid.NewGuid()).IsGUID());
+            Assert.False("ZZZZZZZZ-ZZZZ-ZZZZ-ZZZZ-ZZZZZZZZZZZZ".IsGUID());
         }
 
         [Fact]
