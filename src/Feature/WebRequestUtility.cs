@@ -486,8 +486,10 @@ namespace Common.Feature
             {
                 fieldName = FieldName;
                 fileContentType = ContentType;
-                fileField = "\"; filename=\"" + FileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n" + encode.GetString(FileContent) + "\r\n";
+                fileField = "\"; filename=\"" + FileName + "\"\r\nContent-Type: " + ContentType + "\r\n\r\n";
                 PrepareFormData();
+                formData.AddRange(FileContent);
+                formData.AddRange(encode.GetBytes("\r\n"));
             }
 
             /// <summary>
@@ -578,6 +580,8 @@ namespace Common.Feature
                 // The reply is always read as UTF-8, whatever charset the server declares.
                 System.IO.StreamReader reader = new System.IO.StreamReader(stream, Encoding.GetEncoding("utf-8"));
                 string result = reader.ReadToEnd();
+                reader.Close();
+                wr.Close();
                 return result;
                 #endregion
             }

@@ -140,15 +140,20 @@ namespace Common.Tests
                 {
                     var form = new WebRequestUtility.MsMultiPartFormData();
                     form.AddFormField("user", "tom");
+                    form.AddFile("pic", "p.png", new byte[] { 0x89, 0xFF }, "image/png");
                     string reply = WebRequestUtility.PostDataServer.HttpPostData(server.Url, form, file, "upfile", 5000);
 
                     Assert.Equal("已收到", reply);
+                    // Each reply is closed, so later requests to the host do not wait for a connection.
+                    Assert.Equal("已收到", WebRequestUtility.PostDataServer.HttpPostData(server.Url, new WebRequestUtility.MsMultiPartFormData(), null, "f", 5000));
+                    Assert.Equal("已收到", WebRequestUtility.PostDataServer.HttpPostData(server.Url, new WebRequestUtility.MsMultiPartFormData(), null, "f", 5000));
                     var seen = server.Requests[0];
                     Assert.EndsWith("boundary=" + form.Boundary, seen.ContentType);
                     Assert.StartsWith("--" + form.Boundary + "\r\nContent-Disposition: form-data; name=\"user\"\r\n\r\ntom\r\n", seen.Text);
                     Assert.Contains("--" + form.Boundary + "\r\nContent-Disposition: form-data; name=\"upfile\"; filename=\"x.bin\"\r\nContent-Type: multipart/form-data\r\n\r\n"
                         + Convert.ToBase64String(new byte[] { 0, 1, 2, 250 }) + "\r\n", seen.Text);
                     Assert.EndsWith("--" + form.Boundary + "--\r\n", seen.Text);
+                    Assert.Contains("filename=\"p.png\"\r\nContent-Type: image/png\r\n\r\n\u0089\u00FF\r\n", Encoding.GetEncoding(28591).GetString(seen.Body));
                 }
             }
             finally
