@@ -285,9 +285,10 @@ namespace Common
         /// <param name="originPoint">旋转原点</param>
         public static void Rotate(List<Point> points, double angle, PltRotateType originType = PltRotateType.SelfCetner, Point? originPoint = null)
         {
-            var center = new Point(
-                originType == PltRotateType.None || originType == PltRotateType.SelfCetner ? GetBound(points).X : 0,
-                originType == PltRotateType.None || originType == PltRotateType.SelfCetner ? GetBound(points).Y : 0
+            var bound = GetBound(points);
+            var center = new PointF(
+                originType == PltRotateType.None || originType == PltRotateType.SelfCetner ? bound.X + (bound.Width - 1) / 2f : 0,
+                originType == PltRotateType.None || originType == PltRotateType.SelfCetner ? bound.Y + (bound.Height - 1) / 2f : 0
             );
             if (originPoint != null)
             {

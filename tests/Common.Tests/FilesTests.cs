@@ -172,9 +172,9 @@ namespace Common.Tests
             Assert.Equal(new[] { new Point(0, 2), new Point(-10, 2), new Point(-10, -18) }, points);
             var line = new List<Point> { new Point(10, 10), new Point(20, 10) };
             PltHelper2.Rotate(line, 90);
-            Assert.Equal(new[] { new Point(10, 10), new Point(10, 20) }, line);
+            Assert.Equal(new[] { new Point(15, 5), new Point(15, 15) }, line);
             PltHelper2.Rotate(line, -90, PltRotateType.Origin);
-            Assert.Equal(new[] { new Point(10, -10), new Point(20, -10) }, line);
+            Assert.Equal(new[] { new Point(5, -15), new Point(15, -15) }, line);
 
             using (var image = Image.FromStream(new MemoryStream(PltHelper2.GetImage(Plot))))
             {
