@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
+using System.Linq;
 using System.Management;
 using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Threading;
 
 namespace Common
@@ -211,7 +213,7 @@ namespace Common
                         list.Add(new ComputerMacAddressIpInfo()
                         {
                             MacAddress = ni.GetPhysicalAddress().ToString(),
-                            IpAddress = ""
+                            IpAddress = ni.GetIPProperties().UnicastAddresses.FirstOrDefault(a => a.Address.AddressFamily == AddressFamily.InterNetwork)?.Address.ToString() ?? ""
                         });
                     }
                 }

@@ -199,6 +199,7 @@ namespace Common.Tests
             Assert.NotEmpty(computer.Disks);
             Assert.All(computer.Disks, d => Assert.False(string.IsNullOrEmpty(d.MediaType)));
             Assert.True(ulong.Parse(computer.TotalPhysicalMemory) > 0);
+            Assert.Contains(computer.MacAddressIP, m => m.IpAddress.Split('.').Length == 4);
         }
 
         [Fact]
