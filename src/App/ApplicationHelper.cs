@@ -123,11 +123,23 @@ namespace Common.App
             try
             {
                 var current = Process.GetCurrentProcess();
-                // 获取同名进程，筛选对方进程（存在自残性）。Under Mono the other copies go by the runtime's
-                // name (its main module, e.g. mono-sgen) and hold the program among their modules.
+                // 获取同名进程，筛选对方进程（存在自残性）
+                // 在运行时宿主（如 Mono 的 mono-sgen）中，对方进程以宿主为名、模块中含本程序；
+                // 读不到模块（已退出或无权访问）的进程不是对方进程
                 var program = Path.GetFileName(Assembly.GetEntryAssembly().Location);
-                var other = Process.GetProcessesByName(current.ProcessName).Concat(Process.GetProcessesByName(Path.GetFileNameWithoutExtension(current.MainModule.FileName)))
-                    .FirstOrDefault(x => x.Id != current.Id && x.Modules.Cast<ProcessModule>().Any(m => string.Equals(m.ModuleName, program, StringComparison.OrdinalIgnoreCase)));
+                var host = Path.GetFileNameWithoutExtension(current.MainModule.FileName);
+                var hosted = !string.Equals(host, Path.GetFileNameWithoutExtension(program), StringComparison.OrdinalIgnoreCase);
+                var other = Process.GetProcessesByName(hosted ? host : current.ProcessName)?.FirstOrDefault(x =>
+                {
+                    try
+                    {
+                        return x.Id != current.Id && (!hosted || x.Modules.Cast<ProcessModule>().Any(m => string.Equals(m.ModuleName, program, StringComparison.OrdinalIgnoreCase)));
+                    }
+                    catch (Exception)
+                    {
+                        return false;
+                    }
+                });
 
                 // 是否存在其他可区分的程序
                 if (other is null)
