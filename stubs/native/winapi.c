@@ -29,7 +29,6 @@ typedef struct
 
 #define GENERIC_READ 0x80000000u
 #define GENERIC_WRITE 0x40000000u
-#define MAX_HANDLES 1024
 #define FIRST_BYTE_MS 1000
 /* DCB.Flags bits (same positions as SerialPortWinTool.NativeMethods) */
 #define F_PARITY (1u << 1)
@@ -41,7 +40,7 @@ typedef struct
 
 static int handle_fd(intptr_t h)
 {
-    return (h > 0 && h < MAX_HANDLES && fcntl((int)h, F_GETFD) != -1) ? (int)h : -1;
+    return (h > 0 && h <= INT32_MAX && fcntl((int)h, F_GETFD) != -1) ? (int)h : -1;
 }
 
 intptr_t CreateFile(const char *name, uint32_t access, uint32_t share, void *security, uint32_t disposition,
@@ -55,12 +54,8 @@ intptr_t CreateFile(const char *name, uint32_t access, uint32_t share, void *sec
         fd = fcntl(0, F_DUPFD, 1);
         close(0);
     }
-    if (fd < 0 || fd >= MAX_HANDLES)
+    if (fd < 0)
     {
-        if (fd >= MAX_HANDLES)
-        {
-            close(fd);
-        }
         return -1;
     }
     if (share == 0 && isatty(fd) && ioctl(fd, TIOCEXCL) == -1)
@@ -224,10 +219,7 @@ int ReadFile(intptr_t h, uint8_t *buf, uint32_t n, uint32_t *nread, void *overla
 {
     int fd = handle_fd(h);
     uint32_t got = 0;
-    if (nread)
-    {
-        *nread = 0;
-    }
+    *nread = 0;
     if (fd < 0)
     {
         return 0;
@@ -246,10 +238,7 @@ int ReadFile(intptr_t h, uint8_t *buf, uint32_t n, uint32_t *nread, void *overla
         }
         if (k < 0)
         {
-            if (nread)
-            {
-                *nread = got;
-            }
+            *nread = got;
             return 0;
         }
         if (k == 0)
@@ -262,10 +251,7 @@ int ReadFile(intptr_t h, uint8_t *buf, uint32_t n, uint32_t *nread, void *overla
         }
         got += (uint32_t)k;
     }
-    if (nread)
-    {
-        *nread = got;
-    }
+    *nread = got;
     return 1;
 }
 
@@ -273,10 +259,7 @@ int WriteFile(intptr_t h, const uint8_t *buf, uint32_t n, uint32_t *written, voi
 {
     int fd = handle_fd(h);
     uint32_t done = 0;
-    if (written)
-    {
-        *written = 0;
-    }
+    *written = 0;
     if (fd < 0)
     {
         return 0;
@@ -290,10 +273,7 @@ int WriteFile(intptr_t h, const uint8_t *buf, uint32_t n, uint32_t *written, voi
         }
         if (k < 0)
         {
-            if (written)
-            {
-                *written = done;
-            }
+            *written = done;
             return 0;
         }
         done += (uint32_t)k;
@@ -302,10 +282,7 @@ int WriteFile(intptr_t h, const uint8_t *buf, uint32_t n, uint32_t *written, voi
     {
         tcdrain(fd);
     }
-    if (written)
-    {
-        *written = done;
-    }
+    *written = done;
     return 1;
 }
 
