@@ -23,8 +23,9 @@ namespace Common
             }
 
             string res = "";
-            // Opened outside the try block, so a missing or locked file throws to the caller.
-            using (FileStream fs = new FileStream(path, FileMode.Open))
+            // Opened for reading outside the try block, so a missing or locked file throws to the
+            // caller.
+            using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
                 BinaryReader r = new BinaryReader(fs);
                 string bx = " ";

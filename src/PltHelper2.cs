@@ -294,7 +294,7 @@ namespace Common
             {
                 center = originPoint.Value;
             }
-            var matrix = new Matrix();
+            using var matrix = new Matrix();
             matrix.RotateAt((float)angle, center);
             var pts = points.Select(i => new PointF(i.X, i.Y)).ToArray();
             matrix.TransformPoints(pts);
@@ -350,8 +350,11 @@ namespace Common
             {
                 content = content.Insert(end, end.ToString() + "\n");
             }
-            var result = content.Substring(start + 4, content.Length - 4 - start);
-            result = result.Substring(0, result.IndexOf("[ {255 255 255}{0 0 0}{98 98 98 }"));
+            // Content without the leading "TP;" or the trailing marker, as GetContent gives, is
+            // kept whole on that side.
+            var result = 0 <= start ? content.Substring(start + 4, content.Length - 4 - start) : content;
+            var tail = result.IndexOf("[ {255 255 255}{0 0 0}{98 98 98 }");
+            result = 0 <= tail ? result.Substring(0, tail) : result;
             return result;
         }
     }

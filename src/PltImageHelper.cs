@@ -103,8 +103,9 @@ namespace Common
             }
             var tFormat = ImageFormat.Jpeg;
             var encoderParams = new EncoderParameters(1) { Param = new EncoderParameter[] { new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, flag) } };
-            var bitmapWidth = source.Width;
-            var bitmapHeight = source.Height;
+            // A positive width and height give a thumbnail of that size, else the source's size.
+            var bitmapWidth = 0 < width && 0 < height ? width : source.Width;
+            var bitmapHeight = 0 < width && 0 < height ? height : source.Height;
             var encoder = ImageCodecInfo.GetImageEncoders().Single(it => it.FormatID == tFormat.Guid);
             var result = SaveBitmap(bitmapWidth, bitmapHeight, (graphics) =>
             {
@@ -113,19 +114,22 @@ namespace Common
                 {
                     if (startOrigin)
                     {
-                        graphics.DrawImage(source, new Point(0, 0));
                         graphics.DrawImage(source, new System.Drawing.Rectangle(0, 0, width, height));
                     }
                     else
                     {
-                        graphics.DrawImage(source, new Point((int)Math.Floor(width / 2d), (int)Math.Floor(height / 2d)));
+                        // Scaled to fit, keeping its proportions, and centred.
+                        var scale = Math.Min((double)width / source.Width, (double)height / source.Height);
+                        var drawWidth = (int)Math.Round(source.Width * scale);
+                        var drawHeight = (int)Math.Round(source.Height * scale);
+                        graphics.DrawImage(source, new System.Drawing.Rectangle((int)Math.Floor((width - drawWidth) / 2d), (int)Math.Floor((height - drawHeight) / 2d), drawWidth, drawHeight));
                     }
                 }
                 else
                 {
                     graphics.DrawImage(source, new Point(0, 0));
                 }
-            });
+            }, quality: flag);
             return result;
         }
 
@@ -135,12 +139,13 @@ namespace Common
         /// <param name="width">宽度</param>
         /// <param name="height">高度</param>
         /// <param name="action">绘制之前</param>
+        /// <param name="quality">JPEG质量</param>
         /// <returns>二进制流</returns>
-        private static byte[] SaveBitmap(int width, int height, Action<Graphics> action, int retryCount = 0)
+        private static byte[] SaveBitmap(int width, int height, Action<Graphics> action, int retryCount = 0, int quality = 50)
         {
             retryCount = 1 + retryCount;
             var tFormat = ImageFormat.Jpeg;
-            var encoderParams = new EncoderParameters(1) { Param = new EncoderParameter[] { new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 50) } };
+            var encoderParams = new EncoderParameters(1) { Param = new EncoderParameter[] { new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, quality) } };
             var encoder = ImageCodecInfo.GetImageEncoders().Single(it => it.FormatID == tFormat.Guid);
             using var bitmap = new Bitmap(width, height);
             using var tStream = new MemoryStream();
@@ -156,7 +161,7 @@ namespace Common
                 return buffer;
             }
             System.GC.Collect();
-            return SaveBitmap(width, height, action, retryCount);
+            return SaveBitmap(width, height, action, retryCount, quality);
         }
 
         /// <summary>

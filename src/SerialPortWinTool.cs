@@ -246,16 +246,16 @@ namespace Common
                     break;
                 // Hardware:  Set relevant bits, Set RTS_CONTROL_DISABLE on close
                 case Handshake.RequestToSend:
-                    // In both RTS handshake modes rtsEnable is ignored and RTS is written as
-                    // disabled.
-                    SetRTS(ref dcb, false);
+                    // In both RTS handshake modes rtsEnable is ignored and RTS is driven by the
+                    // handshake.
+                    SetDcbFlag(ref dcb, NativeMethods.FRTSCONTROL, NativeMethods.RTS_CONTROL_HANDSHAKE);
                     SetDcbFlag(ref dcb, NativeMethods.FINX, 0);
                     SetDcbFlag(ref dcb, NativeMethods.FOUTX, 0);
                     SetDcbFlag(ref dcb, NativeMethods.FOUTXCTSFLOW, 1);
                     SetDcbFlag(ref dcb, NativeMethods.FOUTXDSRFLOW, 0);
                     break;
                 case Handshake.RequestToSendXOnXOff:
-                    SetRTS(ref dcb, false);
+                    SetDcbFlag(ref dcb, NativeMethods.FRTSCONTROL, NativeMethods.RTS_CONTROL_HANDSHAKE);
                     SetDcbFlag(ref dcb, NativeMethods.FINX, 1);
                     SetDcbFlag(ref dcb, NativeMethods.FOUTX, 1);
                     SetDcbFlag(ref dcb, NativeMethods.FOUTXCTSFLOW, 1);

@@ -282,7 +282,7 @@ namespace Common
             try
             {
                 MemoryStream ms = new MemoryStream(bytes);
-                ZipInputStream zipfiles = new ZipInputStream(ms);//解压缩包
+                using ZipInputStream zipfiles = new ZipInputStream(ms);//解压缩包
                 ZipEntry ze;//读取压缩包中的每一个文件
 
                 while ((ze = zipfiles.GetNextEntry()) != null)//读取每个文件
@@ -308,7 +308,7 @@ namespace Common
                         // directory entries.
                         Directory.CreateDirectory(Path.GetDirectoryName(entryPath));
                         //打开文件流
-                        FileStream filew = new FileStream(entryPath, FileMode.Create);
+                        using FileStream filew = new FileStream(entryPath, FileMode.Create);
                         //读取文件
                         byte[] Buff = new byte[1024];
                         int readCount;
@@ -359,8 +359,8 @@ namespace Common
             bool res = false;
             try
             {
-                FileStream fs = new FileStream(fileToUnZip, FileMode.Open);
-                ZipInputStream zipfiles = new ZipInputStream(fs);//解压缩包
+                using FileStream fs = new FileStream(fileToUnZip, FileMode.Open, FileAccess.Read);
+                using ZipInputStream zipfiles = new ZipInputStream(fs);//解压缩包
                 ZipEntry ze;//读取压缩包中的每一个文件
 
                 while ((ze = zipfiles.GetNextEntry()) != null)//读取每个文件
@@ -382,7 +382,7 @@ namespace Common
                     {
                         Directory.CreateDirectory(Path.GetDirectoryName(entryPath));
                         //打开文件流
-                        FileStream filew = new FileStream(entryPath, FileMode.Create);
+                        using FileStream filew = new FileStream(entryPath, FileMode.Create);
                         //读取文件
                         byte[] Buff = new byte[1024];
                         int readCount;

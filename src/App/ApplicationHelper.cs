@@ -37,7 +37,8 @@ namespace Common.App
             {
                 // A missing subkey, a missing value or an exception all give an empty string, so
                 // callers cannot tell an absent value from an empty one.
-                return root.OpenSubKey(subkey)?.GetValue(name)?.ToString() ?? string.Empty;
+                using var key = root.OpenSubKey(subkey);
+                return key?.GetValue(name)?.ToString() ?? string.Empty;
             }
             catch (Exception ex)
             {
@@ -64,7 +65,8 @@ namespace Common.App
 
                 // Opened writable. When the subkey does not exist nothing is written, because no
                 // key is created here.
-                root.OpenSubKey(subkey, true)?.SetValue(name, value);
+                using var key = root.OpenSubKey(subkey, true);
+                key?.SetValue(name, value);
             }
             catch (Exception ex)
             {
@@ -88,7 +90,8 @@ namespace Common.App
 
                 // DeleteValue throws when the name is absent, so a missing value ends up as a
                 // logged error.
-                root.OpenSubKey(subkey, true)?.DeleteValue(name);
+                using var key = root.OpenSubKey(subkey, true);
+                key?.DeleteValue(name);
             }
             catch (Exception ex)
             {
@@ -107,7 +110,8 @@ namespace Common.App
             try
             {
                 // A value that exists but is blank or whitespace counts as not existing.
-                return !string.IsNullOrWhiteSpace(root.OpenSubKey(subkey)?.GetValue(name)?.ToString());
+                using var key = root.OpenSubKey(subkey);
+                return !string.IsNullOrWhiteSpace(key?.GetValue(name)?.ToString());
             }
             catch (Exception ex)
             {
@@ -184,12 +188,12 @@ namespace Common.App
         public static T GetParent<T>(this DependencyObject reference) where T : DependencyObject
         {
             // Starts at the parent, so reference itself is never returned even when it is already
-            // a T. When no ancestor is a T, the walk reaches null and VisualTreeHelper throws.
+            // a T. When no ancestor is a T, the walk ends at the root and gives null.
             do
             {
                 reference = VisualTreeHelper.GetParent(reference);
             }
-            while (!(reference is T));
+            while (reference != null && !(reference is T));
 
             return reference as T;
         }
@@ -202,12 +206,12 @@ namespace Common.App
         public static Window GetParent(this DependencyObject reference)
         {
 
-            // Same walk as GetParent<T>, stopping at the first Window above reference.
+            // Same walk as GetParent<T>, stopping at the first Window above reference, or null.
             do
             {
                 reference = VisualTreeHelper.GetParent(reference);
             }
-            while (!(reference is Window));
+            while (reference != null && !(reference is Window));
 
             return reference as Window;
 
@@ -220,11 +224,11 @@ namespace Common.App
         /// <exception cref="Exception"></exception>
         public static T GetInstance<T>()
         {
-            // T must have exactly one public constructor. It is invoked with no arguments, so a
-            // constructor that takes parameters throws at Invoke.
+            // T must have exactly one public constructor, and it must take no parameters, since it
+            // is invoked with no arguments.
             var type = typeof(T);
             var cons = type.GetConstructors();
-            if (cons == null || cons.Length != 1)
+            if (cons == null || cons.Length != 1 || cons[0].GetParameters().Length != 0)
             {
                 var msg = $"{nameof(GetInstance)}方法形参类型{type.FullName}构造函数为空或为多元构造函数，配置不正确！";
                 Logger.Error(msg);
@@ -369,8 +373,9 @@ namespace Common.App
                 Logger.Warn($"{assemblyPath} -> 未实现的资源  注册表为 {nameof(_resourceBytes)}");
                 return null;
             }
-            catch
+            catch (Exception ex)
             {
+                Logger.Error($"GetResourceBytes=>{path} ex:{ex}");
                 return null;
             }
         }
@@ -446,6 +451,7 @@ namespace Common.App
             }
             catch (Exception ex)
             {
+                Logger.Error($"GetResourceBitmapImage=>{path} ex:{ex}");
                 return null;
             }
         }
@@ -562,6 +568,11 @@ namespace Common.App
                 // inch, giving tail 0.5, then 32/64, which reduces to 1/2, so the result is "1
                 // 1/2" plus the inch symbol.
                 var numerator = (int)Math.Round(tailInt * _denominator);
+                // A fraction that rounds to 0/64 or 64/64 is whole inches.
+                if (numerator % _denominator == 0)
+                {
+                    return $"{bigInt + numerator / _denominator}" + fieldValueInch;
+                }
                 while (numerator > 0 && numerator % 2 == 0)
                 {
                     numerator /= 2;

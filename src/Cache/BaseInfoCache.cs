@@ -79,13 +79,13 @@ namespace Common.Cache
         /// <returns>磁盘ID</returns>
         public string GetDiskId()
         {
-            // Uses the first disk WMI enumerates. It returns null when there is none and throws
-            // when that disk reports no serial.
+            // Uses the first disk WMI enumerates. It returns null when there is none or when that
+            // disk reports no serial.
             ManagementClass disks = new ManagementClass("Win32_DiskDrive");
             ManagementObjectCollection moc = disks.GetInstances();
             foreach (ManagementObject disk in moc)
             {
-                return disk["SerialNumber"].ToString().Trim();
+                return disk["SerialNumber"]?.ToString().Trim();
             };
             return null;
         }
@@ -109,6 +109,11 @@ namespace Common.Cache
             {
                 this.LoadData();
             };
+            // Without a row for this machine there is nothing to build an entry from.
+            if (_baseinfo == null)
+            {
+                return;
+            };
             if (companyId==null)
             {
                 // Without an explicit companyId, the company of the row loaded for this machine is
@@ -128,7 +133,11 @@ namespace Common.Cache
 
             }  
             
-            // The entry is built from this machine's loaded row, whichever companyId was passed.
+            // The entry is built from this machine's loaded row, so only its own company gets one.
+            if (companyId != _baseinfo.CompanyId.ToString())
+            {
+                return;
+            };
             this.DicSet.Add(companyId, Env.CacheBasicMethod.BasicToDictionary(this._baseinfo.CurrentLoan, this._baseinfo.OriginalLoanAmount, this._baseinfo.LoanPeriod));
         }
     }

@@ -25,7 +25,8 @@ namespace Common.Cache
             {
                 if (cacheComponentFactory == null)
                 {
-                    cacheComponentFactory = new CacheComponentFactory();
+                    // Only the first factory stored is kept when two threads get here at once.
+                    Interlocked.CompareExchange(ref cacheComponentFactory, new CacheComponentFactory(), null);
                 }
 
                 return cacheComponentFactory;

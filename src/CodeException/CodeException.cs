@@ -37,7 +37,7 @@ namespace Common.CodeException
             this.Code = code;
         }
 
-        public CodeException(EnumCode code, System.Exception exception) : base()
+        public CodeException(EnumCode code, System.Exception exception) : base(exception.Message, exception)
         {
             this.Code = code;
         }

@@ -33,10 +33,6 @@ namespace Common.Feature
         /// 数据流
         /// </summary>
         private List<byte> _data;
-        /// <summary>
-        /// 数据是否已经有数据
-        /// </summary>
-        private bool _isPrepare;
 
         static HttpUpload()
         {
@@ -64,8 +60,6 @@ namespace Common.Feature
         /// <param name="value">值</param>
         public void AddField(string name, string value)
         {
-            // Clearing the flag makes the next GetData append a closing delimiter after this part.
-            _isPrepare = false;
             string item = string.Format(_fieldFormat, name, value);
             byte[] bytes = _encoding.GetBytes(item);
             _data.AddRange(bytes);
@@ -78,7 +72,6 @@ namespace Common.Feature
         /// <param name="bytes">文件内容</param>
         public void AddFile(string name, string fileName, byte[] bytes)
         {
-            _isPrepare = false;
             string item = string.Format(_fileFormat, name, fileName);
             byte[] begin = _encoding.GetBytes(item);
             _data.AddRange(begin);
@@ -97,7 +90,6 @@ namespace Common.Feature
         /// <param name="contentType">内容类型</param>
         public void AddByte(string name, byte[] bytes,string contentType)
         {
-            _isPrepare = false;
             // Only this method URL-encodes the part name. AddField and AddFile insert names as
             // given.
             name = UrlHelper.Encode(name);
@@ -123,16 +115,11 @@ namespace Common.Feature
         /// <returns>数据流</returns>
         public byte[] GetData()
         {
-            // The closing delimiter is appended only once until another part is added, so repeated
-            // calls return the same bytes.
-            if (!_isPrepare)
-            {
-                _isPrepare = true;
-                // 结束符
-                byte[] end = _encoding.GetBytes("--" + Boundary + "--\r\n");
-                _data.AddRange(end);
-            }
-            return _data.ToArray();
+            // The closing delimiter is added to the returned copy only, so parts added after a call
+            // still come before it.
+            // 结束符
+            byte[] end = _encoding.GetBytes("--" + Boundary + "--\r\n");
+            return _data.Concat(end).ToArray();
         }
     }
 }

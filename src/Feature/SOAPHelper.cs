@@ -29,8 +29,8 @@ namespace Common.Feature
             foreach (var pair in dic)
             {
                 // Elements follow the dictionary's sorted key order. Every value must be non-null,
-                // because ToString is called on it.
-                xmlElements = $"{xmlElements} <{pair.Key}>{pair.Value.ToString()}</{pair.Key}>";
+                // because ToString is called on it; its text is escaped as XML.
+                xmlElements = $"{xmlElements} <{pair.Key}>{System.Security.SecurityElement.Escape(pair.Value.ToString())}</{pair.Key}>";
             };
             string soap = $@"
                      <soapenv:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soapenv=""http://schemas.xmlsoap.org/soap/envelope/"">

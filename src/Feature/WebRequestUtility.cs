@@ -61,6 +61,8 @@ namespace Common.Feature
             }
             catch (Exception ex)
             {
+                // The response of a 4xx or 5xx reply is closed, so its connection is released.
+                (ex as WebException)?.Response?.Close();
                 //设置异常状态的代码
                 result.StatusCode = System.Net.HttpStatusCode.NotFound;
                 // On this path Bytes stays null and Content holds the prefixed exception message.
@@ -180,7 +182,7 @@ namespace Common.Feature
                 {
                     // In FilePath mode PostData holds a file path, and the whole file is read into
                     // memory.
-                    FileStream fs = new FileStream(item.PostData, FileMode.OpenOrCreate, FileAccess.Read);
+                    FileStream fs = new FileStream(item.PostData, FileMode.Open, FileAccess.Read);
                     buffer = new byte[fs.Length];
                     fs.Read(buffer, 0, buffer.Length);
                     fs.Flush();
@@ -366,7 +368,7 @@ namespace Common.Feature
                     temp = item.ResponseEncoding.GetString(ResponseByte);
                     result.Content = temp;
                     //判断是否含有bom头
-                    if (RegTool.IsMatch(temp, "^(EF|FF|FE)[A-Z0-9]{20,}"))
+                    if (temp.Length > 0 && temp[0] == '\uFEFF')
                         temp = temp.Substring(1);
                     result.Content = temp;
                 }
@@ -534,11 +536,12 @@ namespace Common.Feature
             /// <returns></returns>
             public List<byte> GetFormData()
             {
-                // Each call appends another closing boundary, so call it once per form, after all
-                // parts are added.
+                // The closing boundary goes on a copy, so parts added after a call still come
+                // before it.
                 var buffer = encode.GetBytes("--" + Boundary + "--\r\n");
-                formData.AddRange(buffer);
-                return formData;
+                var data = new List<byte>(formData);
+                data.AddRange(buffer);
+                return data;
             }
         }
         public static class PostDataServer

@@ -18,8 +18,9 @@ namespace Common.TypeHelper
         }
         public static Guid? GetAndNull(string str, Guid? defaultValue = null)
         {
+            // Text that fails to parse gives defaultValue, which is null when none is given.
             Guid value = defaultValue ?? Guid.Empty;
-            return Guid.TryParse(str, out value) ? value : defaultValue ?? Guid.Empty;
+            return Guid.TryParse(str, out value) ? value : defaultValue;
         }
     }
 }

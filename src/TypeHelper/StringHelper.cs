@@ -150,17 +150,17 @@ namespace Common.TypeHelper
                     //同时，轮训该串里面每一个字,如果有的不是空格且在dictpin中不存在，就把该字符放到dictpin中
                     foreach (char character in str.Trim())
                     {
-                        if (!dictChar2PingYins.ContainsKey((new List<char> { character }).ToString()))
+                        if (!dictChar2PingYins.ContainsKey(character.ToString()))
                         {
                             //汉字
                             if ((int)character >= 0x4E00 && (int)character <= 0x9FA5)
                             {
                                 var tempStr = character.ToString().ToPinYin();
-                                dictChar2PingYins[(new List<char> { character }).ToString()] = String.IsNullOrEmpty(tempStr) ? new List<List<string>> { new List<string> { character.ToString() } } : tempStr.Split("\r\n").Select(m => m.Split(",", StringSplitOptions.RemoveEmptyEntries).ToList()).ToList();
+                                dictChar2PingYins[character.ToString()] = String.IsNullOrEmpty(tempStr) ? new List<List<string>> { new List<string> { character.ToString() } } : tempStr.Split("\r\n").Select(m => m.Split(",", StringSplitOptions.RemoveEmptyEntries).ToList()).ToList();
                             }
                             else
                             {
-                                dictChar2PingYins[(new List<char> { character }).ToString()] = new List<List<string>> { new List<string> { character.ToString() } };
+                                dictChar2PingYins[character.ToString()] = new List<List<string>> { new List<string> { character.ToString() } };
                             }
                         }
                     }
@@ -195,8 +195,9 @@ namespace Common.TypeHelper
             if (encoding == null) encoding = Encoding.UTF8;
 
             List<byte> stringByte = encoding.GetBytes(str).ToList();
-            // len counts bytes, not characters; text that already fits is returned unchanged.
-            if (stringByte.Count > len)
+            // len counts bytes, not characters; text that already fits from its start is returned
+            // unchanged.
+            if (stringByte.Count > len || startIndex > 0)
             {
                 //截取一个长度的字符串
                 stringByte = stringByte.Skip(startIndex).Take(len).ToList();

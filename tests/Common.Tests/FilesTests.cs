@@ -93,6 +93,11 @@ namespace Common.Tests
             Assert.Equal("a1bXc3", Common.compress.Replace("a1b2c3", @"\d", "X", 1));
         }
 
+        private sealed class Unseekable : MemoryStream
+        {
+            public override bool CanSeek => false;
+        }
+
         [Fact]
         public void SharpZipLibCompressReportsProgressAndSkipsEscapingEntries()
         {
@@ -112,6 +117,17 @@ namespace Common.Tests
             Assert.True(unpacker.Unpack(this.EvilZip("../x.txt"), this.P("out")));
             Assert.False(File.Exists(this.P("x.txt")));
             Assert.Equal("a-b-+c", SharpZip.compress.Replace("a-b-c", "-", "+", 2));
+
+            // Sizes in a trailing data descriptor, as a zip written to an unseekable stream has them.
+            var streamed = new Unseekable();
+            using (var zip = new ZipOutputStream(streamed))
+            {
+                zip.PutNextEntry(new ZipEntry("s.txt"));
+                zip.Write(Encoding.ASCII.GetBytes("streamed"), 0, 8);
+            }
+            File.WriteAllBytes(this.P("s.zip"), streamed.ToArray());
+            Assert.True(unpacker.Unpack(this.P("s.zip"), this.P("out"), null));
+            Assert.Equal("streamed", File.ReadAllText(this.P("out", "s.txt")));
         }
 
         [Fact]
@@ -133,6 +149,10 @@ namespace Common.Tests
             File.WriteAllBytes(this.P("other"), new byte[] { 1, 23 });
             Assert.Equal("", FileType.GetFileType(this.P("other")));
             Assert.Equal("123", SharpZip.FileType.GetFileType(this.P("other")));
+            using (new FileStream(this.P("f.png"), FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.Equal("png", FileType.GetFileType(this.P("f.png")));
+            }
             File.WriteAllBytes(this.P("short"), new byte[] { 66 });
             Assert.Equal("", FileType.GetFileType(this.P("short")));
             Assert.Equal("", FileType.GetFileType(" "));
@@ -188,8 +208,9 @@ namespace Common.Tests
             }
             using (var image = Image.FromStream(new MemoryStream(PltImageHelper.Thumbnail(data, 10, 10))))
             {
-                Assert.Equal(new Size(22, 32), image.Size);
+                Assert.Equal(new Size(10, 10), image.Size);
             }
+            Assert.True(PltImageHelper.Thumbnail(data, flag: 10).Length < PltImageHelper.Thumbnail(data, flag: 100).Length);
             Assert.Same(data, PltImageHelper.Generate(data, null));
         }
 

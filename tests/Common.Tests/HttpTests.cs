@@ -87,6 +87,7 @@ namespace Common.Tests
                 var bytes = HttpHelper.Post(server.Url, new byte[] { 1, 2, 255 }, "application/octet-stream");
                 var upload = new HttpUpload();
                 upload.AddField("user", "tom");
+                upload.GetData();
                 upload.AddFile("doc", "a.txt", Encoding.UTF8.GetBytes("file body"));
                 var sent = HttpHelper.Upload(server.Url, upload);
 
@@ -107,6 +108,7 @@ namespace Common.Tests
                 Assert.Equal("multipart/form-data; boundary=" + HttpUpload.Boundary, seen[3].ContentType);
                 Assert.Contains("--" + HttpUpload.Boundary + "\r\nContent-Disposition: form-data; name=\"user\"\r\n\r\ntom\r\n", seen[3].Text);
                 Assert.Contains("name=\"doc\"; filename=\"a.txt\"\r\nContent-Type: application/octet-stream\r\n\r\nfile body\r\n", seen[3].Text);
+                Assert.Equal(seen[3].Text.Length - HttpUpload.Boundary.Length - 6, seen[3].Text.IndexOf("--" + HttpUpload.Boundary + "--"));
                 Assert.EndsWith("--" + HttpUpload.Boundary + "--\r\n", seen[3].Text);
             }
         }
@@ -140,6 +142,7 @@ namespace Common.Tests
                 {
                     var form = new WebRequestUtility.MsMultiPartFormData();
                     form.AddFormField("user", "tom");
+                    form.GetFormData();
                     form.AddFile("pic", "p.png", new byte[] { 0x89, 0xFF }, "image/png");
                     string reply = WebRequestUtility.PostDataServer.HttpPostData(server.Url, form, file, "upfile", 5000);
 
@@ -152,7 +155,7 @@ namespace Common.Tests
                     Assert.StartsWith("--" + form.Boundary + "\r\nContent-Disposition: form-data; name=\"user\"\r\n\r\ntom\r\n", seen.Text);
                     Assert.Contains("--" + form.Boundary + "\r\nContent-Disposition: form-data; name=\"upfile\"; filename=\"x.bin\"\r\nContent-Type: multipart/form-data\r\n\r\n"
                         + Convert.ToBase64String(new byte[] { 0, 1, 2, 250 }) + "\r\n", seen.Text);
-                    Assert.EndsWith("--" + form.Boundary + "--\r\n", seen.Text);
+                    Assert.Equal(seen.Text.Length - form.Boundary.Length - 6, seen.Text.IndexOf("--" + form.Boundary + "--"));
                     Assert.Contains("filename=\"p.png\"\r\nContent-Type: image/png\r\n\r\n\u0089\u00FF\r\n", Encoding.GetEncoding(28591).GetString(seen.Body));
                 }
             }
@@ -170,14 +173,19 @@ namespace Common.Tests
             {
                 var data = new byte[1500];
                 new Random(7).NextBytes(data);
+                string target = Path.Combine(dir, "sub");
                 using (var server = new LocalServer(r => data))
                 {
-                    string target = Path.Combine(dir, "sub");
-                    string saved = FileHandler.DownloadFile(server.Url + "files/pic.bin", target);
+                    string saved = FileHandler.DownloadFile(server.Url + "files/pic.bin?v=2", target);
 
                     Assert.Equal(Path.Combine(target, "pic.bin"), saved);
                     Assert.Equal(data, File.ReadAllBytes(saved));
                     Assert.Equal("/files/pic.bin", server.Requests[0].Path);
+                }
+                using (var server = new LocalServer(r => { r.StatusCode = 404; return new byte[0]; }))
+                {
+                    Assert.Throws<WebException>(() => FileHandler.DownloadFile(server.Url + "gone.bin", target));
+                    Assert.False(File.Exists(Path.Combine(target, "gone.bin")));
                 }
             }
             finally

@@ -15,9 +15,9 @@ namespace Common.Tests
         [Fact]
         public void SoapToXmlThenFromXmlGivesThePairs()
         {
-            var pairs = new SortedDictionary<string, object> { { "status", 1 }, { "orderId", "A7" } };
+            var pairs = new SortedDictionary<string, object> { { "status", 1 }, { "orderId", "A7" }, { "note", "a&b<c>" } };
             var back = SOAPHelper.FromXml(SOAPHelper.ToXml(pairs));
-            Assert.Equal(new[] { "orderId=A7", "status=1" }, back.Select(p => $"{p.Key}={p.Value}"));
+            Assert.Equal(new[] { "note=a&b<c>", "orderId=A7", "status=1" }, back.Select(p => $"{p.Key}={p.Value}"));
         }
 
         [Fact]
@@ -76,7 +76,10 @@ namespace Common.Tests
             Assert.Equal(EnumCode.Fail, new CodeException.CodeException(EnumCode.Fail).Code);
             var withMessage = new CodeException.CodeException(EnumCode.Error, "m");
             Assert.Equal((EnumCode.Error, "m"), (withMessage.Code, withMessage.Message));
-            Assert.Equal(EnumCode.Fail, new CodeException.CodeException(EnumCode.Fail, new InvalidOperationException()).Code);
+            var inner = new InvalidOperationException("boom");
+            var wrapped = new CodeException.CodeException(EnumCode.Fail, inner);
+            Assert.Equal((EnumCode.Fail, "boom"), (wrapped.Code, wrapped.Message));
+            Assert.Same(inner, wrapped.InnerException);
             ICodeException fromResult = new CodeException.CodeException(new Result { Code = EnumCode.Error });
             Assert.Equal(EnumCode.Error, fromResult.Code);
             Assert.Equal(EnumCode.Success, new CodeException.CodeException("only text").Code);

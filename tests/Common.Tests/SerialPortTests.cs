@@ -216,11 +216,11 @@ namespace Common.Tests
             SerialPortWinTool.SetHandshake(ref dcb, (uint)Handshake.None, true);
             Assert.Equal(0x1000u, dcb.Flags);
             SerialPortWinTool.SetHandshake(ref dcb, Handshake.RequestToSendXOnXOff, true);
-            Assert.Equal(0x304u, dcb.Flags);
+            Assert.Equal(0x2304u, dcb.Flags);
             Assert.Equal(1, SerialPortWinTool.GetDcbFlag(ref dcb, 9));
             Assert.Equal(0, SerialPortWinTool.GetDcbFlag(ref dcb, 3));
             SerialPortWinTool.SetDTR(ref dcb, true);
-            Assert.Equal(0x314u, dcb.Flags);
+            Assert.Equal(0x2314u, dcb.Flags);
         }
     }
 }

@@ -247,6 +247,12 @@ namespace Common.Tests
             BaseInfoCache cache = null;
             try
             {
+                // No row for this machine yet: nothing to cache.
+                var empty = CacheComponentFactory.Instance.GetCache<BaseInfoCache>("BaseInfoCacheWithoutRow");
+                empty.UpdateSecondTime = int.MaxValue;
+                empty.LoadDataIfNull();
+                Assert.Empty(empty.DicSet);
+
                 using (var connection = SQLiteWrapper.Open())
                 using (var command = new SqliteCommand("insert into t_b_baseinfo (diakserial, companyid, currentloan, originalloanamount, loanperiod) values (@disk, @company, @current, @original, @period)", connection))
                 {
@@ -263,6 +269,8 @@ namespace Common.Tests
                 cache.LoadDataIfNull();
                 var expected = new Dictionary<string, string> { { "currentLoan", "1200.5" }, { "originalLoanAmount", "5000" }, { "loanPeriod", "12" } };
                 Assert.Equal(expected, cache.DicSet["7"]);
+                cache.LoadDataIfNull("8");
+                Assert.False(cache.DicSet.ContainsKey("8"));
 
                 var loaded = cache.LastDT;
                 cache.UpdateSecondTime = 0;

@@ -44,6 +44,7 @@ namespace Common.Tests
 
             var guid = Guid.NewGuid();
             Assert.Equal(guid, GuidHelper.Get("bad", guid));
+            Assert.Null(GuidHelper.GetAndNull("bad"));
             Assert.Equal(guid.ToString("D").ToUpper(), StringHelper.Get(GuidHelper.Get((object)guid.ToString()), "D", true));
 
             Assert.True(BoolHelper.Get(" TRUE "));

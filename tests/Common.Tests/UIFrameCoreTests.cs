@@ -45,6 +45,7 @@ namespace Common.Tests
             list.AddRange((IEnumerable<string>)new[] { "c", "d" });
             Assert.Equal(3, added);
             Assert.Throws<ArgumentOutOfRangeException>(() => list.Remove("z"));
+            list.RemoveRange((IEnumerable<string>)new string[0]);
             list.Clear();
             Assert.Equal((0, 4), (list.Count, deleted));
         }

@@ -64,8 +64,7 @@ namespace Common.UIFrame.Behavior
             // 控件卸载时，不让tip显示
             ContentPresenter contentPresenter = this.AssociatedObject.Parent as ContentPresenter;
             // Load and unload handling applies only when the TextBlock's parent is a
-            // ContentPresenter, as in item templates. These two handlers are not removed in
-            // OnDetaching.
+            // ContentPresenter, as in item templates. OnDetaching removes these two handlers.
             if (contentPresenter != null)
             {
                 contentPresenter.Loaded += new RoutedEventHandler(this.ContentPresent_Loaded);
@@ -106,6 +105,11 @@ namespace Common.UIFrame.Behavior
         {
             this.AssociatedObject.SizeChanged -= this.OnSizeChanged;
             this.AssociatedObject.TargetUpdated -= this.OnTextChanged;
+            if (this.AssociatedObject.Parent is ContentPresenter contentPresenter)
+            {
+                contentPresenter.Loaded -= this.ContentPresent_Loaded;
+                contentPresenter.Unloaded -= this.ContentPresenter_UnLoaded;
+            }
         }
 
         /// <summary>
@@ -115,11 +119,14 @@ namespace Common.UIFrame.Behavior
         /// <param name="e">The <see cref="SizeChangedEventArgs" /> instance containing the event data.</param>
         private void OnSizeChanged(object sender, SizeChangedEventArgs e)
         {
-            // Only trimmed text sets the tooltip here. Widening the control later does not clear
-            // it.
+            // Trimmed text sets the tooltip here; once the text fits again it is cleared.
             if (this.CalculateIsTextTrimmed(this.AssociatedObject))
             {
                 this.SetToolTip(sender);
+            }
+            else if (this.AutoShowTooltipWhenEllipsed)
+            {
+                this.AssociatedObject.ToolTip = null;
             }
         }
 
@@ -130,16 +137,15 @@ namespace Common.UIFrame.Behavior
         /// <param name="e">The <see cref="EventArgs" /> instance containing the event data.</param>
         private void OnTextChanged(object sender, EventArgs e)
         {
-            // Both branches end in SetToolTip, which ignores its argument and uses
-            // AssociatedObject. With the flag on, the tooltip therefore gets the text whether or
-            // not it is trimmed.
+            // With the flag on, trimmed text gets the whole text as its tooltip, and text that fits
+            // gets none.
             if (this.CalculateIsTextTrimmed(this.AssociatedObject))
             {
                 this.SetToolTip(sender);
             }
-            else
+            else if (this.AutoShowTooltipWhenEllipsed)
             {
-                this.SetToolTip(sender as TextBlock);
+                this.AssociatedObject.ToolTip = null;
             }
         }
 
@@ -181,21 +187,17 @@ namespace Common.UIFrame.Behavior
             System.Drawing.Size size;
 
             using (var g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
-            {
-                // Measures with GDI+ against a screen device context, separately from WPF layout.
-                size = g.MeasureString
-                    (
-                        tb.Text,
-                        new System.Drawing.Font
+            using (var font = new System.Drawing.Font
                             (
                                 tb.FontFamily.Source,
                                 (float)tb.FontSize,
                                 tb.FontWeight.ToOpenTypeWeight() == 400
                                 ? System.Drawing.FontStyle.Regular
                                 : System.Drawing.FontStyle.Bold
-                             )
-                     )
-                    .ToSize();
+                             ))
+            {
+                // Measures with GDI+ against a screen device context, separately from WPF layout.
+                size = g.MeasureString(tb.Text, font).ToSize();
             }
 
             // ToSize truncates, so a measured width of 120.7 becomes 120. Before layout

@@ -214,7 +214,7 @@ namespace Common.UIFrame.Behavior
         public virtual bool CalculateIsTextTrimmed(TextBlock tb)
         {
             // The probe TextBlock is built on the first call and rebuilt only while tb.Text is
-            // null. Later calls reuse it, including the Width and Text copied at that build.
+            // null. Each call gives it tb's current text and measures it without a width limit.
             if (this.textBlock == null || tb.Text == null)
             {
                 this.textBlock = new TextBlock();
@@ -228,7 +228,6 @@ namespace Common.UIFrame.Behavior
                 // Margin is zeroed while Padding is copied, so the probe's width includes the same
                 // padding as the source.
                 this.textBlock.Margin = new Thickness(0, 0, 0, 0);
-                this.textBlock.Width = this.AssociatedObject.ActualWidth;
                 this.textBlock.Padding = this.AssociatedObject.Padding;
                 this.textBlock.Text = this.AssociatedObject.Text;
                 this.textBlock.UpdateLayout();
@@ -244,8 +243,10 @@ namespace Common.UIFrame.Behavior
                 }
             }
 
+            this.textBlock.Text = tb.Text;
+            this.textBlock.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
             // The comparison is strictly greater, so equal widths count as not trimmed.
-            return this.textBlock.ActualWidth > this.AssociatedObject.ActualWidth;
+            return this.textBlock.DesiredSize.Width > this.AssociatedObject.ActualWidth;
         }
 
         private void SetToolTipValue(TextBlock tb, string text)

@@ -24,8 +24,8 @@ using System.Windows;
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A null value fails this pattern test and yields null, not the hint. Only a non-null
-            // empty string is replaced by Parameter, and non-string values also yield null.
+            // A null value or an empty string is replaced by Parameter; non-string values yield
+            // null.
             if (value is string str)
             {
                 if (string.IsNullOrEmpty(str))
@@ -37,7 +37,7 @@ using System.Windows;
                     return str;
                 }
             }
-            return null;
+            return value == null ? Parameter : null;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -23,19 +23,19 @@ public static string DownloadFile(string url, string _directory)
         {
             #region 下载
             // A null directory saves into the current working directory. The target file is
-            // created, or truncated, before the request is sent.
+            // created, or truncated, once the response has arrived.
             string _path = _directory == null ? "" : _directory;
             string fileName = Path.Combine(_path, CreateFileName(url));//获取文件名称
             if (_path.Length > 0 && !System.IO.Directory.Exists(_path))
                 System.IO.Directory.CreateDirectory(_path);//创建文件夹
 
-            FileStream fs = new FileStream(fileName, FileMode.Create);
             HttpWebRequest myRequest = (HttpWebRequest)HttpWebRequest.Create(url);//创建一个http请求
             myRequest.Method = "GET";
             // 10 seconds, given in milliseconds. It applies to GetResponse; reads of the response
             // use ReadWriteTimeout instead.
             myRequest.Timeout = 10 * 1000;
                 HttpWebResponse myResponse = (HttpWebResponse)myRequest.GetResponse();
+                FileStream fs = new FileStream(fileName, FileMode.Create);
                 // GetResponse throws WebException for error statuses. Any other non-200 status
                 // returns the path of an empty file.
                 if (myResponse.StatusCode == HttpStatusCode.OK)
@@ -65,6 +65,8 @@ public static string DownloadFile(string url, string _directory)
         /// <param name="url"></param>
         [MethodImpl(MethodImplOptions.NoInlining)]
 public static string CreateFileName(string url) {
+          // The query and fragment are not part of the name.
+          url = url.Split('?', '#')[0];
           return   url.Substring(url.LastIndexOf("/") + 1);
       }
     }

@@ -22,8 +22,8 @@ namespace Common.UIFrame.Utils
 
             RegistryKey rkLocalMachine = Registry.LocalMachine;
             //打开指定根节点（下面有我所期望的组件名称）
-            RegistryKey rk64 = rkLocalMachine.OpenSubKey(key64);
-            RegistryKey rk = rkLocalMachine.OpenSubKey(key);
+            using RegistryKey rk64 = rkLocalMachine.OpenSubKey(key64);
+            using RegistryKey rk = rkLocalMachine.OpenSubKey(key);
             List<string> lst = GetPAP(rk, runtime, require);
             lst.AddRange(GetPAP(rk64, runtime, require));
             //未查找到组件
@@ -50,7 +50,7 @@ namespace Common.UIFrame.Utils
                 string[] names = rk.GetSubKeyNames();
                 foreach (string name in names)
                 {
-                    RegistryKey key = rk.OpenSubKey(name);
+                    using RegistryKey key = rk.OpenSubKey(name);
                     if (key != null)
                     {//获取组件名称
                         objectName = key.GetValue("DisplayName") as string;

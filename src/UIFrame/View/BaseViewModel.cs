@@ -280,9 +280,13 @@ namespace Common.UIFrame.View
             // While initializing, loading values must not produce validation errors.
             if (IsIntializing) return;
 
-            // The changed property's name is used as the rule set key; when no set has that name,
-            // Validate returns true and no errors change.
-            Validate(e.PropertyName);
+            // The changed property is checked in each rule set that has rules for it, until one
+            // fails.
+            foreach (string ruleSetName in ruleSetDict.Where(p => p.Value.Any(r => r.PropertyName == e.PropertyName)).Select(p => p.Key).ToList())
+            {
+                if (!Check(ruleSetName, e.PropertyName))
+                    break;
+            }
         }
 
         public virtual void SetValidtionRule()

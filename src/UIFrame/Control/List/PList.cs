@@ -210,6 +210,10 @@ public class PList<T> : List<T>
 
 	public new void RemoveRange(IEnumerable<T> collection)
 	{
+		if (!collection.Any())
+		{
+			return;
+		}
 		foreach (T item in collection)
 		{
 			this.deleted?.Invoke(item);

@@ -137,9 +137,10 @@ private bool UnZip(string FileToUpZip, string ZipedFolder, string password = "")
                             UpNumObj(rpos2, rpos3);
                         }
                         catch { }
-                        // The buffer never exceeds the entry size. An empty entry reads 0 bytes
-                        // and leaves an empty file.
-                        byte[] data = new byte[ent.Size >= bufferSize ? bufferSize : ent.Size];
+                        // The buffer never exceeds a known entry size. An empty entry reads 0 bytes
+                        // and leaves an empty file; an unknown size (-1, sizes in a trailing data
+                        // descriptor) reads whole buffers.
+                        byte[] data = new byte[ent.Size >= bufferSize || ent.Size < 0 ? bufferSize : ent.Size];
                         int size = zipStream.Read(data, 0, data.Length);
                         if (size > 0)
                         {
