@@ -571,7 +571,7 @@ namespace Common.Feature
                 #endregion
                 System.IO.Stream reqStream = request.GetRequestStream();
 
-                // GetFormData appends the closing boundary here, so the body is complete when
+                // GetFormData returns the body with its closing boundary, so it is complete when
                 // written.
                 var data = form.GetFormData().ToArray();
                 reqStream.Write(data, 0, data.Length);

@@ -254,7 +254,7 @@ namespace Common.UIFrame.View
             // This single assignment replaces any handler set before, so the header filter pages
             // whichever model loaded last.
             UIFrame.UIFrameCore.ControlFreamSetting.GridViewHeaderFilter.Action = OnCourrentPageAction;
-            // From here on, property changes reach Validate.
+            // From here on, a changed property is checked against its rules.
             IsIntializing = false;
         }
 
@@ -323,7 +323,7 @@ namespace Common.UIFrame.View
         /// <param name="name"></param>
         protected virtual void PropertyChangedEx(string name)
         {
-            // Subscribers include this model's own handler, so this can trigger Validate.
+            // Subscribers include this model's own handler, so this can check the property's rules.
             PropertyChangedHandler?.Invoke(this, new PropertyChangedEventArgs(name));
         }
 
