@@ -28,7 +28,7 @@ namespace Common
             using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
                 BinaryReader r = new BinaryReader(fs);
-                string bx = " ";
+                string code = " ";
                 byte buffer;
                 try
                 {
@@ -36,11 +36,11 @@ namespace Common
                     // Example: bytes 1 and 23 give "123". A file under two bytes throws
                     // EndOfStreamException here, which is swallowed, and the result is "".
                     buffer = r.ReadByte();
-                    bx = buffer.ToString();
+                    code = buffer.ToString();
                     buffer = r.ReadByte();
-                    bx += buffer.ToString();
+                    code += buffer.ToString();
                     // No matching member gives "".
-                    res = GetEnumTypeName(bx) ?? "";
+                    res = GetEnumTypeName(code) ?? "";
                 }
                 catch (Exception)
                 {
@@ -54,9 +54,9 @@ namespace Common
         /// <summary>
         /// 根据文件名获取类型
         /// </summary>
-        /// <param name="s">文件编码</param>
+        /// <param name="code">文件编码</param>
         /// <returns></returns>
-        private static string GetEnumTypeName(string s)
+        private static string GetEnumTypeName(string code)
         {
             // Several members share a value (com/exe/dll, sql/rdp, doc/xls/docx/xlsx). For a
             // shared value only one name comes back, and Enum.GetName does not specify which.
@@ -66,7 +66,7 @@ namespace Common
             {
                 // Compared as decimal text, so the match depends on the member value written
                 // exactly as the concatenated byte digits.
-                if (((int)item).ToString() == s)
+                if (((int)item).ToString() == code)
                 {
                     return Enum.GetName(typeof(FileExtension), item);
                 }
