@@ -142,8 +142,7 @@ namespace Common
 
         private string GetOSName()
         {
-            string sys = Environment.OSVersion.VersionString;
-            return sys;
+            return Environment.OSVersion.VersionString;
         }
 
         private string GetComputerName()

@@ -24,8 +24,7 @@ namespace Common
         public static List<PltGraph> GetGraphs(byte[] data, bool cardinality = false, int width = 0, int height = 0, Encoding encoding = null)
         {
             var content = GetContent(data, encoding);
-            var result = GetGraphs(content, cardinality, width, height);
-            return result;
+            return GetGraphs(content, cardinality, width, height);
         }
 
         /// <summary>

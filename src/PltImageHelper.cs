@@ -107,7 +107,7 @@ namespace Common
             var bitmapWidth = 0 < width && 0 < height ? width : source.Width;
             var bitmapHeight = 0 < width && 0 < height ? height : source.Height;
             var encoder = ImageCodecInfo.GetImageEncoders().Single(it => it.FormatID == tFormat.Guid);
-            var result = SaveBitmap(bitmapWidth, bitmapHeight, (graphics) =>
+            return SaveBitmap(bitmapWidth, bitmapHeight, (graphics) =>
             {
                 graphics.Clear(Color.White);
                 if(0 < width && 0 < height)
@@ -130,7 +130,6 @@ namespace Common
                     graphics.DrawImage(source, new Point(0, 0));
                 }
             }, quality: flag);
-            return result;
         }
 
         /// <summary>

@@ -178,8 +178,7 @@ namespace Common
         {
             // Blocks until SerialPort.NewLine arrives or ReadTimeout expires. The terminator is
             // not included.
-            string str = this.serialPort.ReadLine();
-            return str;
+            return this.serialPort.ReadLine();
         }
 
         /// <summary>
