@@ -160,9 +160,9 @@ namespace Common
             // NumBytes. The shared list is refilled each call, so the returned array is a fresh
             // copy.
             byte[] data = new byte[NumBytes];
-            Int32 r = this.serialPort.Read(data, 0, NumBytes);
+            Int32 readCount = this.serialPort.Read(data, 0, NumBytes);
             this.buffer.Clear();
-            this.buffer.AddRange(data.Take(r));
+            this.buffer.AddRange(data.Take(readCount));
             return this.buffer.ToArray();
         }
 

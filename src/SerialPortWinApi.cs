@@ -331,8 +331,8 @@ namespace Common
                 return false;
             }
             // Always UTF-8. option.Encoder is not used here.
-            var s = Encoding.UTF8.GetBytes(content);
-            return Write(s);
+            var data = Encoding.UTF8.GetBytes(content);
+            return Write(data);
         }
 
         /// <summary>
