@@ -174,38 +174,38 @@ namespace Common
             encoding = encoding ?? Encoding.UTF8;
             var result = new List<List<Point>>();
             var tContent = encoding.GetString(data);
-            foreach (var t in tContent.Split('['))
+            foreach (var tPart in tContent.Split('['))
             {
-                if ("{0 0 0}{0 0 }" == t)
+                if ("{0 0 0}{0 0 }" == tPart)
                 {
                     continue;
                 }
-                if ("" == t)
+                if ("" == tPart)
                 {
                     continue;
                 }
-                var tData = t.Replace("{0 0 0}{0 0 }", "");
+                var tData = tPart.Replace("{0 0 0}{0 0 }", "");
                 tData = tData.Replace(" ", "");
                 tData = tData.Replace("{0 0 0}{0 0 }", "");
                 tData = tData.Replace("{0 0 0}{0 0 }", "");
                 var tSComLines = tData.Split('\n');
                 var tGroup = new List<Point>();
-                foreach (var t2 in tSComLines)
+                foreach (var tLine in tSComLines)
                 {
-                    var tSubLine = t2.Trim();
+                    var tSubLine = tLine.Trim();
                     if (string.Empty == tSubLine)
                     {
                         continue;
                     }
-                    var r = tSubLine.Split('X');
-                    foreach (var t3 in r)
+                    var tPoints = tSubLine.Split('X');
+                    foreach (var tPoint in tPoints)
                     {
-                        if (0 == t3.Trim().Length)
+                        if (0 == tPoint.Trim().Length)
                         {
                             continue;
                         }
-                        string[] arrays = t3.Split('Y');
-                        tGroup.Add(new Point(int.Parse(arrays[0]), int.Parse(arrays[1])));
+                        string[] tXY = tPoint.Split('Y');
+                        tGroup.Add(new Point(int.Parse(tXY[0]), int.Parse(tXY[1])));
                     }
                 }
                 result.Add(tGroup);
