@@ -65,10 +65,10 @@ namespace Common
         /// <param name="data">分组数据</param>
         /// <param name="width">宽度</param>
         /// <param name="height">高度</param>
-        /// <param name="flag">精度</param>
+        /// <param name="quality">精度</param>
         /// <param name="startOrigin">起始点是否为原点</param>
         /// <returns>缩略图</returns>
-        public static byte[] Thumbnail(byte[] data, int width = 0, int height = 0, int flag = 100, bool startOrigin = false)
+        public static byte[] Thumbnail(byte[] data, int width = 0, int height = 0, int quality = 100, bool startOrigin = false)
         {
             var groups = ImageData(data).Where(it => 0 < it.Count).ToList();
             if (0 == groups.Count)
@@ -81,7 +81,7 @@ namespace Common
             {
                 using (var image = Image.FromStream(stream))
                 {
-                    return Thumbnail(image, width, height, flag, startOrigin);
+                    return Thumbnail(image, width, height, quality, startOrigin);
                 }
             }
         }
@@ -92,17 +92,17 @@ namespace Common
         /// <param name="source">源图像</param>
         /// <param name="width">宽度</param>
         /// <param name="height">高度</param>
-        /// <param name="flag">精度</param>
+        /// <param name="quality">精度</param>
         /// <param name="startOrigin">起始点是否为原点</param>
         /// <returns>缩略图</returns>
-        public static byte[] Thumbnail(Image source, int width = 0, int height = 0, int flag = 100, bool startOrigin = false)
+        public static byte[] Thumbnail(Image source, int width = 0, int height = 0, int quality = 100, bool startOrigin = false)
         {
-            if (flag <= 0 || 100 < flag)
+            if (quality <= 0 || 100 < quality)
             {
-                flag = 100;
+                quality = 100;
             }
             var tFormat = ImageFormat.Jpeg;
-            var encoderParams = new EncoderParameters(1) { Param = new EncoderParameter[] { new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, flag) } };
+            var encoderParams = new EncoderParameters(1) { Param = new EncoderParameter[] { new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, quality) } };
             // A positive width and height give a thumbnail of that size, else the source's size.
             var bitmapWidth = 0 < width && 0 < height ? width : source.Width;
             var bitmapHeight = 0 < width && 0 < height ? height : source.Height;
@@ -129,7 +129,7 @@ namespace Common
                 {
                     graphics.DrawImage(source, new Point(0, 0));
                 }
-            }, quality: flag);
+            }, quality: quality);
         }
 
         /// <summary>

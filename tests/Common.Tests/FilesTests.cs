@@ -210,7 +210,7 @@ namespace Common.Tests
             {
                 Assert.Equal(new Size(10, 10), image.Size);
             }
-            Assert.True(PltImageHelper.Thumbnail(data, flag: 10).Length < PltImageHelper.Thumbnail(data, flag: 100).Length);
+            Assert.True(PltImageHelper.Thumbnail(data, quality: 10).Length < PltImageHelper.Thumbnail(data, quality: 100).Length);
             Assert.Same(data, PltImageHelper.Generate(data, null));
         }
 
