@@ -164,8 +164,7 @@ namespace Common.Feature
         public static ArrayList ToArrayList(this Type type)
         {
             ArrayList list = new ArrayList();
-            Array enumValues = Enum.GetValues(type);
-            foreach (Enum value in enumValues)
+            foreach (Enum value in Enum.GetValues(type))
             {
                 // Value is cast straight to int, so the enum's underlying type must be int or the
                 // unboxing throws. The untyped Enum calls the overload that returns an empty
