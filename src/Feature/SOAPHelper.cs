@@ -68,8 +68,7 @@ namespace Common.Feature
             // The pairs sit in the data element (GsRespData) inside the response element, as
             // ToXml writes them.
             xfm = xfm.FirstNode as XElement;
-            IEnumerable<XElement> elements = xfm.Elements();
-            foreach (XElement element in elements)
+            foreach (XElement element in xfm.Elements())
             {
                 // Only direct children are read, and each value is the concatenated text of that
                 // child. Duplicate local names make Add throw.
