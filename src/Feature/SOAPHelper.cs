@@ -57,24 +57,24 @@ namespace Common.Feature
             {
                 throw new Exception($"xml 数据异常");
             };
-            SortedDictionary<string, object> tem = new SortedDictionary<string, object>();
+            SortedDictionary<string, object> result = new SortedDictionary<string, object>();
             // Parse drops insignificant whitespace, so FirstNode below is the response element and
             // not a text node.
             XDocument doc = XDocument.Parse(xml);
             // Body is looked up in the root element's namespace. A document without it fails here
             // or on the next line.
-            XElement xfm = doc.Root.Element(XName.Get("Body", doc.Root.Name.NamespaceName));
-            xfm = xfm.FirstNode as XElement;
+            XElement node = doc.Root.Element(XName.Get("Body", doc.Root.Name.NamespaceName));
+            node = node.FirstNode as XElement;
             // The pairs sit in the data element (GsRespData) inside the response element, as
             // ToXml writes them.
-            xfm = xfm.FirstNode as XElement;
-            foreach (XElement element in xfm.Elements())
+            node = node.FirstNode as XElement;
+            foreach (XElement element in node.Elements())
             {
                 // Only direct children are read, and each value is the concatenated text of that
                 // child. Duplicate local names make Add throw.
-                tem.Add(element.Name.LocalName, element.Value);
+                result.Add(element.Name.LocalName, element.Value);
             };
-            return tem;
+            return result;
 
 
         }
