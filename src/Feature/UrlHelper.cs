@@ -14,9 +14,8 @@ namespace Common.Feature
         /// <returns></returns>
         public static string Encode(string str)
         {
-            string rStr = str;
             // Non-ASCII characters become %uXXXX escapes.
-            return System.Web.HttpUtility.UrlEncodeUnicode(rStr);
+            return System.Web.HttpUtility.UrlEncodeUnicode(str);
         }
 
         /// <summary>
@@ -26,10 +25,9 @@ namespace Common.Feature
         /// <returns></returns>
         public static string Decode(string str)
         {
-            string rStr = str;
             // %uXXXX escapes are decoded directly. Plain characters and %XX byte escapes are
             // ASCII, read as UTF-8 bytes, pairing with Encode.
-            return System.Web.HttpUtility.UrlDecode(rStr, Encoding.UTF8);
+            return System.Web.HttpUtility.UrlDecode(str, Encoding.UTF8);
         }
     }
 }
