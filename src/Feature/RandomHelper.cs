@@ -34,7 +34,7 @@ namespace Common.Feature
                 {
 
                     // Without contents, each character is one of the nine digits in randomContent.
-                    str.Append(randomContent[random % 9]);
+                    str.Append(randomContent[random % randomContent.Length]);
 
                 }
                 else
