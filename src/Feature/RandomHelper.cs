@@ -59,11 +59,11 @@ namespace Common.Feature
             // taken. The length must not exceed the number of usable values in [min, max), or the
             // redraw recursion never ends.
             int[] r_arr = new int[length];
-            int num;
+            int candidate;
             for (int i = 0; i < length; i++)
             {
-                num = Get(min, max);
-                r_arr[i] = Get(min, max, r_arr, num);
+                candidate = Get(min, max);
+                r_arr[i] = Get(min, max, r_arr, candidate);
             }
             return r_arr;
         }
@@ -76,10 +76,10 @@ namespace Common.Feature
         {
             if (num == null)
                 return Get(min, max, random);
-            int n = Array.IndexOf(arr, (int)num);
-            if (n >= 0)
+            int index = Array.IndexOf(arr, (int)num);
+            if (index >= 0)
                 return Get(min, max, arr, Get(min, max, random), random);
-            return (int)num; ;
+            return (int)num;
         }
         /// <summary>
         /// 生成默认随机数
