@@ -29,10 +29,10 @@ namespace Common.Feature
         public static bool SetPropertyValue(string name, string Value, object obj)
         {
             var objType = obj.GetType();
-            var pp = objType.GetProperty(name);
+            var property = objType.GetProperty(name);
             // Returns false only when the property does not exist. An existing property that
             // cannot accept a string makes SetValue throw.
-            if (pp != null)
+            if (property != null)
             {
                 objType.GetProperty(name).SetValue(obj, Value, null);
                 return true;
