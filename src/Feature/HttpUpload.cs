@@ -99,9 +99,9 @@ namespace Common.Feature
             argStr.AppendFormat(
                 $"Content-Disposition: form-data; name=\"{name}\";\r\nContent-Type:{contentType}\r\n\r\n");
 
-            string kvFormat = argStr.ToString();
+            string partHeader = argStr.ToString();
 
-            byte[] begin = _encoding.GetBytes(kvFormat);
+            byte[] begin = _encoding.GetBytes(partHeader);
             byte[] end = _encoding.GetBytes("\r\n");
 
             _data.AddRange(begin);
