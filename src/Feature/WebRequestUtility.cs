@@ -516,18 +516,18 @@ namespace Common.Feature
             /// </summary>
             public void PrepareFormData()
             {
-                byte[] buffer2, buffer = encode.GetBytes("--" + Boundary + "\r\n");
+                byte[] disposition, buffer = encode.GetBytes("--" + Boundary + "\r\n");
                 formData.AddRange(buffer);
                 // A null fileContentType selects the plain-field layout.
                 if (fileContentType == null)
                 {
-                    buffer2 = encode.GetBytes("Content-Disposition: form-data; name=\"" + fieldName + fileField);
-                    formData.AddRange(buffer2);
+                    disposition = encode.GetBytes("Content-Disposition: form-data; name=\"" + fieldName + fileField);
+                    formData.AddRange(disposition);
                 }
                 else
                 {
-                    buffer2 = encode.GetBytes("Content-Disposition: form-data; name=\"" + fieldName + fileField);
-                    formData.AddRange(buffer2);
+                    disposition = encode.GetBytes("Content-Disposition: form-data; name=\"" + fieldName + fileField);
+                    formData.AddRange(disposition);
                 }
             }
             /// <summary>
