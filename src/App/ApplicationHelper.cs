@@ -483,7 +483,7 @@ namespace Common.App
                 assembly = Assembly.Load(assemblyPath.TrimEnd(';'));
             }
 
-            if (_resourceImages.TryGetValue(path, out BitmapImage bd))
+            if (_resourceImages.TryGetValue(path, out _))
             {
                 return;
             }
@@ -508,12 +508,12 @@ namespace Common.App
                         continue;
                     }
 
-                    var msg = new BitmapImage();
-                    msg.BeginInit();
-                    msg.CacheOption = BitmapCacheOption.OnLoad;
-                    msg.StreamSource = str;
-                    msg.EndInit();
-                    _resourceImages.TryAdd(path, msg);
+                    var image = new BitmapImage();
+                    image.BeginInit();
+                    image.CacheOption = BitmapCacheOption.OnLoad;
+                    image.StreamSource = str;
+                    image.EndInit();
+                    _resourceImages.TryAdd(path, image);
                     return;
                 }
             }
