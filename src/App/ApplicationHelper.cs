@@ -246,8 +246,7 @@ namespace Common.App
                 }
             }
 
-            var constructor = cons[0];
-            return (T)constructor.Invoke(null);
+            return (T)cons[0].Invoke(null);
         }
 
         [DllImport("gdi32")]
