@@ -82,7 +82,7 @@ namespace Common.TypeHelper
             var bytes = new Byte[stream.Length];
 
             //读取流中数据到字节数组
-            var result = stream.Read(bytes, 0, bytes.Length);
+            stream.Read(bytes, 0, bytes.Length);
 
             return Get(bytes);
         }
