@@ -111,12 +111,12 @@ namespace Common.TypeHelper
             var pinyins = GetPinYin(str);
             // Only the first reading of each entry is kept, and the full spelling is comma-joined:
             // readings zhong and guo give "zhong,guo", while the short form gives "zg".
-            string totalPingYin = Get(pinyins.Datas.Select(m => m.Select(s => s).FirstOrDefault()));
+            string totalPingYin = Get(pinyins.Datas.Select(m => m.FirstOrDefault()));
 
 
             if (!isShort) return totalPingYin;
 
-            string firstPingYin = pinyins.Datas.Select(m => m.Select(s => s).FirstOrDefault()).Where(s => !String.IsNullOrEmpty(s)).Select(s => s.Substring(0, 1)).Join(String.Empty);
+            string firstPingYin = pinyins.Datas.Select(m => m.FirstOrDefault()).Where(s => !String.IsNullOrEmpty(s)).Select(s => s.Substring(0, 1)).Join(String.Empty);
 
             return firstPingYin;
         }
