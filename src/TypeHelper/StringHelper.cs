@@ -155,8 +155,8 @@ namespace Common.TypeHelper
                             //汉字
                             if ((int)character >= 0x4E00 && (int)character <= 0x9FA5)
                             {
-                                var tempStr = character.ToString().ToPinYin();
-                                dictChar2PingYins[character.ToString()] = String.IsNullOrEmpty(tempStr) ? new List<List<string>> { new List<string> { character.ToString() } } : tempStr.Split("\r\n").Select(m => m.Split(",", StringSplitOptions.RemoveEmptyEntries).ToList()).ToList();
+                                var charPinyinStr = character.ToString().ToPinYin();
+                                dictChar2PingYins[character.ToString()] = String.IsNullOrEmpty(charPinyinStr) ? new List<List<string>> { new List<string> { character.ToString() } } : charPinyinStr.Split("\r\n").Select(m => m.Split(",", StringSplitOptions.RemoveEmptyEntries).ToList()).ToList();
                             }
                             else
                             {
