@@ -51,7 +51,7 @@ namespace Common.TypeHelper
         {
             return (value == defaultValue) ? defaultValue.ToString() : value.ToString(format);
         }
-        public static string Get(DateTime dateTime, string format = "yyyy-MM-dd HH:mm:ss", DateTime? defaultDateTime = null)
+        public static string Get(DateTime dateTime, string format = CommonConstant.DateTimeSerializeString, DateTime? defaultDateTime = null)
         {
             if (defaultDateTime == null) defaultDateTime = DateTime.MinValue;
 
