@@ -82,8 +82,7 @@ namespace Common.Cache
             // Uses the first disk WMI enumerates. It returns null when there is none or when that
             // disk reports no serial.
             ManagementClass disks = new ManagementClass("Win32_DiskDrive");
-            ManagementObjectCollection moc = disks.GetInstances();
-            foreach (ManagementObject disk in moc)
+            foreach (ManagementObject disk in disks.GetInstances())
             {
                 return disk["SerialNumber"]?.ToString().Trim();
             };
