@@ -37,8 +37,7 @@ namespace Common.RSA
                 // Plaintext goes in 117-byte pieces. 117 is 128 − 11, the PKCS#1 v1.5 limit for a
                 // 1024-bit key.
                 StreamX.CopyToStreamFromFunc(plaintStream, crypotStream, 117, encryptFunc);
-                byte[] crypotByte = crypotStream.ToArray();
-                return crypotByte.ToBase64String();
+                return crypotStream.ToArray().ToBase64String();
             }
         }
         public static string Encrypt(string input, string publicKey)
@@ -56,8 +55,7 @@ namespace Common.RSA
             }
             // Returns a Base64 SHA256 signature of the UTF-8 text, not ciphertext, so the text
             // cannot be recovered from it.
-            var result = RsaClass.RSASign(Encoding.UTF8.GetBytes(data), privateKey, "SHA256").ToBase64String();
-            return result;
+            return RsaClass.RSASign(Encoding.UTF8.GetBytes(data), privateKey, "SHA256").ToBase64String();
         }
         public static string Decrypt(string input, string privateKey)
         {
