@@ -246,8 +246,7 @@ namespace Common.App
                 }
             }
 
-            var constructor = cons[0];
-            return (T)constructor.Invoke(null);
+            return (T)cons[0].Invoke(null);
         }
 
         [DllImport("gdi32")]
@@ -483,7 +482,7 @@ namespace Common.App
                 assembly = Assembly.Load(assemblyPath.TrimEnd(';'));
             }
 
-            if (_resourceImages.TryGetValue(path, out BitmapImage bd))
+            if (_resourceImages.TryGetValue(path, out _))
             {
                 return;
             }
@@ -508,12 +507,12 @@ namespace Common.App
                         continue;
                     }
 
-                    var msg = new BitmapImage();
-                    msg.BeginInit();
-                    msg.CacheOption = BitmapCacheOption.OnLoad;
-                    msg.StreamSource = str;
-                    msg.EndInit();
-                    _resourceImages.TryAdd(path, msg);
+                    var image = new BitmapImage();
+                    image.BeginInit();
+                    image.CacheOption = BitmapCacheOption.OnLoad;
+                    image.StreamSource = str;
+                    image.EndInit();
+                    _resourceImages.TryAdd(path, image);
                     return;
                 }
             }

@@ -51,7 +51,7 @@ namespace Common.TypeHelper
         {
             return (value == defaultValue) ? defaultValue.ToString() : value.ToString(format);
         }
-        public static string Get(DateTime dateTime, string format = "yyyy-MM-dd HH:mm:ss", DateTime? defaultDateTime = null)
+        public static string Get(DateTime dateTime, string format = CommonConstant.DateTimeSerializeString, DateTime? defaultDateTime = null)
         {
             if (defaultDateTime == null) defaultDateTime = DateTime.MinValue;
 
@@ -82,7 +82,7 @@ namespace Common.TypeHelper
             var bytes = new Byte[stream.Length];
 
             //读取流中数据到字节数组
-            var result = stream.Read(bytes, 0, bytes.Length);
+            stream.Read(bytes, 0, bytes.Length);
 
             return Get(bytes);
         }
@@ -111,12 +111,12 @@ namespace Common.TypeHelper
             var pinyins = GetPinYin(str);
             // Only the first reading of each entry is kept, and the full spelling is comma-joined:
             // readings zhong and guo give "zhong,guo", while the short form gives "zg".
-            string totalPingYin = Get(pinyins.Datas.Select(m => m.Select(s => s).FirstOrDefault()));
+            string totalPingYin = Get(pinyins.Datas.Select(m => m.FirstOrDefault()));
 
 
             if (!isShort) return totalPingYin;
 
-            string firstPingYin = pinyins.Datas.Select(m => m.Select(s => s).FirstOrDefault()).Where(s => !String.IsNullOrEmpty(s)).Select(s => s.Substring(0, 1)).Join(String.Empty);
+            string firstPingYin = pinyins.Datas.Select(m => m.FirstOrDefault()).Where(s => !String.IsNullOrEmpty(s)).Select(s => s.Substring(0, 1)).Join(String.Empty);
 
             return firstPingYin;
         }
@@ -155,8 +155,8 @@ namespace Common.TypeHelper
                             //汉字
                             if ((int)character >= 0x4E00 && (int)character <= 0x9FA5)
                             {
-                                var tempStr = character.ToString().ToPinYin();
-                                dictChar2PingYins[character.ToString()] = String.IsNullOrEmpty(tempStr) ? new List<List<string>> { new List<string> { character.ToString() } } : tempStr.Split("\r\n").Select(m => m.Split(",", StringSplitOptions.RemoveEmptyEntries).ToList()).ToList();
+                                var charPinyinStr = character.ToString().ToPinYin();
+                                dictChar2PingYins[character.ToString()] = String.IsNullOrEmpty(charPinyinStr) ? new List<List<string>> { new List<string> { character.ToString() } } : charPinyinStr.Split("\r\n").Select(m => m.Split(",", StringSplitOptions.RemoveEmptyEntries).ToList()).ToList();
                             }
                             else
                             {
