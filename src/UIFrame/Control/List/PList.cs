@@ -84,10 +84,9 @@ public class PList<T> : List<T>
 
 	public PList(T[] val)
 	{
-		T[] array = val;
-		foreach (T val2 in array)
+		foreach (T item in val)
 		{
-			Insert(Count, val2);
+			Insert(Count, item);
 		}
 	}
 
@@ -240,14 +239,14 @@ public class PList<T> : List<T>
 	public new void Clear()
 	{
 		// Takes a snapshot because each Remove shifts later items down. Deleted fires per item.
-		T[] array = new T[Count];
+		T[] snapshot = new T[Count];
 		for (int i = 0; i < Count; i++)
 		{
-			array[i] = this[i];
+			snapshot[i] = this[i];
 		}
-		for (int j = 0; j < array.Length; j++)
+		for (int j = 0; j < snapshot.Length; j++)
 		{
-			Remove(array[j]);
+			Remove(snapshot[j]);
 		}
 	}
 
