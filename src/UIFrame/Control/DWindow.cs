@@ -417,10 +417,8 @@ namespace Common.UIFrame.Control
         /// </summary>
         static DWindow()
         {
-            Thickness thickness = new Thickness(8.0, 8.0, 8.0, 8.0);
-            _resizeBorderThickness = thickness;
-            Thickness thickness2 = new Thickness(0.0, 0.0, 0.0, 1.0);
-            _glassFrameThickness = thickness2;
+            _resizeBorderThickness = new Thickness(8.0, 8.0, 8.0, 8.0);
+            _glassFrameThickness = new Thickness(0.0, 0.0, 0.0, 1.0);
             // Brush defaults are one instance per property, shared by every DWindow that does not
             // set its own brush. AffectsArrange makes a change re-run the arrange pass.
             BorderRadiusProperty = DependencyProperty.Register("BorderRadius", typeof(CornerRadius), typeof(DWindow), new FrameworkPropertyMetadata(new CornerRadius(5.0), FrameworkPropertyMetadataOptions.AffectsArrange));
