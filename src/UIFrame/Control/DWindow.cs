@@ -474,8 +474,8 @@ namespace Common.UIFrame.Control
             this.SetValue(CaptionGridHeightProperty, _captionHeight);
             // Both handlers are attached to this window's own events, so the window owns them for
             // its lifetime.
-            Loaded += BaseWindow_Loaded;
-            Unloaded += BaseWindow_UnLoaded;
+            Loaded += DWindow_Loaded;
+            Unloaded += DWindow_UnLoaded;
         }
 
         private void DWindow_MouseDown(object sender, MouseButtonEventArgs e)
@@ -483,12 +483,12 @@ namespace Common.UIFrame.Control
          
         }
 
-        private void BaseWindow_UnLoaded(object sender, RoutedEventArgs e)
+        private void DWindow_UnLoaded(object sender, RoutedEventArgs e)
         {
            
         }
 
-        private void BaseWindow_Loaded(object sender, RoutedEventArgs e)
+        private void DWindow_Loaded(object sender, RoutedEventArgs e)
         {
             // Forces a synchronous measure and arrange once the window is loaded, so sizes are
             // final before later code reads them.
