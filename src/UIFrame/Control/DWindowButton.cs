@@ -123,44 +123,44 @@ public class DWindowButton : DButton
     /// </summary>
     private void OnMoldChanged(DWindowButtonMold newValue)
     {
-        if (newValue != default(DWindowButtonMold) || !(Application.Current.FindResource("Icon.Zoom") is Geometry geometry))
+        if (newValue != default(DWindowButtonMold) || !(Application.Current.FindResource("Icon.Zoom") is Geometry zoomIcon))
         {
-            if (newValue != DWindowButtonMold.Zoom || !(Application.Current.FindResource("Icon.Restore") is Geometry geometry2))
+            if (newValue != DWindowButtonMold.Zoom || !(Application.Current.FindResource("Icon.Restore") is Geometry restoreIcon))
             {
-                if (newValue != DWindowButtonMold.Drop || !(Application.Current.FindResource("Icon.Drop") is Geometry geometry3))
+                if (newValue != DWindowButtonMold.Drop || !(Application.Current.FindResource("Icon.Drop") is Geometry dropIcon))
                 {
-                    if (newValue != DWindowButtonMold.Open || !(Application.Current.FindResource("Icon.Open") is Geometry geometry4))
+                    if (newValue != DWindowButtonMold.Open || !(Application.Current.FindResource("Icon.Open") is Geometry openIcon))
                     {
-                        if (newValue != DWindowButtonMold.Setting || !(Application.Current.FindResource("Icon.Setting") is Geometry geometry5))
+                        if (newValue != DWindowButtonMold.Setting || !(Application.Current.FindResource("Icon.Setting") is Geometry settingIcon))
                         {
-                            if (newValue == DWindowButtonMold.Close && Application.Current.FindResource("Icon.Close") is Geometry geometry6)
+                            if (newValue == DWindowButtonMold.Close && Application.Current.FindResource("Icon.Close") is Geometry closeIcon)
                             {
-                                base.Data = geometry6;
+                                base.Data = closeIcon;
                             }
                         }
                         else
                         {
-                            base.Data = geometry5;
+                            base.Data = settingIcon;
                         }
                     }
                     else
                     {
-                        base.Data = geometry4;
+                        base.Data = openIcon;
                     }
                 }
                 else
                 {
-                    base.Data = geometry3;
+                    base.Data = dropIcon;
                 }
             }
             else
             {
-                base.Data = geometry2;
+                base.Data = restoreIcon;
             }
         }
         else
         {
-            base.Data = geometry;
+            base.Data = zoomIcon;
         }
     }
 }
