@@ -117,13 +117,13 @@ public class DWindowButton : DButton
     }
 
     /// <summary>
-    /// Enum value 0 maps to "Icon.Zoom" and Zoom maps to "Icon.Restore". A resource that is not a
+    /// Max maps to "Icon.Zoom" and Zoom maps to "Icon.Restore". A resource that is not a
     /// Geometry falls through to later checks and leaves Data unchanged. FindResource throws when a
     /// key is missing, and Application.Current must not be null.
     /// </summary>
     private void OnMoldChanged(DWindowButtonMold newValue)
     {
-        if (newValue != default(DWindowButtonMold) || !(Application.Current.FindResource("Icon.Zoom") is Geometry zoomIcon))
+        if (newValue != DWindowButtonMold.Max || !(Application.Current.FindResource("Icon.Zoom") is Geometry zoomIcon))
         {
             if (newValue != DWindowButtonMold.Zoom || !(Application.Current.FindResource("Icon.Restore") is Geometry restoreIcon))
             {
