@@ -24,9 +24,9 @@ public class DWindowHeader : ContentControl
     {
         base.OnApplyTemplate();
         // The part is optional. Without it, no right-click handler is attached.
-        if (GetTemplateChild("PART_btnIcon") is UIElement uIElement)
+        if (GetTemplateChild("PART_btnIcon") is UIElement iconPart)
         {
-            uIElement.MouseRightButtonUp += delegate (object sender, MouseButtonEventArgs e)
+            iconPart.MouseRightButtonUp += delegate (object sender, MouseButtonEventArgs e)
             {
                 if (Window.GetWindow(sender as UIElement) is DWindow window && e.ButtonState == MouseButtonState.Released)
                 {
