@@ -96,11 +96,11 @@ namespace Common.UIFrame.Behavior
             TextBlock textblock = associatedObject as TextBlock;
             if (textblock is null)
             {
-                if (associatedObject is SelectiveScrollingGrid secore)
+                if (associatedObject is SelectiveScrollingGrid grid)
                 {
                     // Children[0] throws ArgumentOutOfRangeException on a grid with no children. A
                     // first child of another type yields null, and OnAttached then throws.
-                    textblock = secore.Children[0] as TextBlock;
+                    textblock = grid.Children[0] as TextBlock;
                 }
             }
             return textblock;
