@@ -14,7 +14,7 @@ namespace Common.UIFrame.Behavior
     public class EllipseBehavior : Behavior<DependencyObject>
     {
         private Style toolTipStyle;
-        private MethodInfo methodInfo;
+        private MethodInfo getLineDetails;
         private object[] args;
 
         private TextBlock textBlock;
@@ -66,7 +66,7 @@ namespace Common.UIFrame.Behavior
             // FindResource throws when the key is missing, so this style must be in application
             // resources before any attach.
             this.toolTipStyle = Application.Current.FindResource("ws_UIFrame_ToolTipStyle") as Style;
-            this.methodInfo = typeof(TextBlock).GetMethod("GetLineDetails", BindingFlags.NonPublic | BindingFlags.Instance);
+            this.getLineDetails = typeof(TextBlock).GetMethod("GetLineDetails", BindingFlags.NonPublic | BindingFlags.Instance);
 
             //绑定事件
             this.AssociatedObject.SizeChanged += this.OnSizeChanged;
