@@ -163,14 +163,14 @@ namespace Common.UIFrame.Behavior
             SetToopTipValue(this.AssociatedObject, this.AssociatedObject.Text);
         }
 
-        private void SetToopTipValue(TextBlock tb, string p)
+        private void SetToopTipValue(TextBlock tb, string text)
         {
             // Null or empty text leaves the existing tooltip unchanged rather than clearing it.
-            if (tb == null || string.IsNullOrEmpty(p))
+            if (tb == null || string.IsNullOrEmpty(text))
             {
                 return;
             }
-           tb.ToolTip = p;
+           tb.ToolTip = text;
         }
 
         /// <summary>
