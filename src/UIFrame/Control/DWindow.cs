@@ -417,10 +417,8 @@ namespace Common.UIFrame.Control
         /// </summary>
         static DWindow()
         {
-            Thickness thickness = new Thickness(8.0, 8.0, 8.0, 8.0);
-            _resizeBorderThickness = thickness;
-            Thickness thickness2 = new Thickness(0.0, 0.0, 0.0, 1.0);
-            _glassFrameThickness = thickness2;
+            _resizeBorderThickness = new Thickness(8.0, 8.0, 8.0, 8.0);
+            _glassFrameThickness = new Thickness(0.0, 0.0, 0.0, 1.0);
             // Brush defaults are one instance per property, shared by every DWindow that does not
             // set its own brush. AffectsArrange makes a change re-run the arrange pass.
             BorderRadiusProperty = DependencyProperty.Register("BorderRadius", typeof(CornerRadius), typeof(DWindow), new FrameworkPropertyMetadata(new CornerRadius(5.0), FrameworkPropertyMetadataOptions.AffectsArrange));
@@ -476,8 +474,8 @@ namespace Common.UIFrame.Control
             this.SetValue(CaptionGridHeightProperty, _captionHeight);
             // Both handlers are attached to this window's own events, so the window owns them for
             // its lifetime.
-            Loaded += BaseWindow_Loaded;
-            Unloaded += BaseWindow_UnLoaded;
+            Loaded += DWindow_Loaded;
+            Unloaded += DWindow_UnLoaded;
         }
 
         private void DWindow_MouseDown(object sender, MouseButtonEventArgs e)
@@ -485,12 +483,12 @@ namespace Common.UIFrame.Control
          
         }
 
-        private void BaseWindow_UnLoaded(object sender, RoutedEventArgs e)
+        private void DWindow_UnLoaded(object sender, RoutedEventArgs e)
         {
            
         }
 
-        private void BaseWindow_Loaded(object sender, RoutedEventArgs e)
+        private void DWindow_Loaded(object sender, RoutedEventArgs e)
         {
             // Forces a synchronous measure and arrange once the window is loaded, so sizes are
             // final before later code reads them.
