@@ -33,21 +33,21 @@ namespace Common.UIFrame.Utils
 public string HDVal(string drvID)
         {
             // drvID must be a root path with a trailing backslash, such as "D:\\".
-            int statesID = 0;
+            int serialID = 0;
             const int MAX_FILENAME_LEN = 256;
             string volName = null;
             int retVal;
-            int a = 0;
-            int b = 0;
-            string str2 = null;
+            int maxComponentLength = 0;
+            int fileSystemFlags = 0;
+            string fileSystemName = null;
 
             // retVal is not checked. If the call fails, the serial stays 0 and the result is "0".
             retVal = GetVolumeInformation(
                                       drvID, volName, MAX_FILENAME_LEN,
-                                        ref statesID, a, b, str2, MAX_FILENAME_LEN);
+                                        ref serialID, maxComponentLength, fileSystemFlags, fileSystemName, MAX_FILENAME_LEN);
             // Uppercase hex without padding: 0x0A1B2C3D gives "A1B2C3D". A negative serial prints
             // all 8 digits, so -1 gives "FFFFFFFF".
-            string diskID = string.Format("{0:X}", statesID);
+            string diskID = string.Format("{0:X}", serialID);
             return diskID;
         }
         /// <summary>
@@ -61,13 +61,13 @@ public string HDVal()
             const int MAX_FILENAME_LEN = 256;
             string volName = null;
             int retVal;
-            int a = 0;
-            int b = 0;
-            string str2 = null;
+            int maxComponentLength = 0;
+            int fileSystemFlags = 0;
+            string fileSystemName = null;
 
             retVal = GetVolumeInformation(
                                          "C:\\", volName, MAX_FILENAME_LEN,
-                                       ref serialID, a, b, str2, MAX_FILENAME_LEN);
+                                       ref serialID, maxComponentLength, fileSystemFlags, fileSystemName, MAX_FILENAME_LEN);
             string diskID = string.Format("{0:X}", serialID);
 
             return diskID;
