@@ -131,10 +131,10 @@ private bool UnZip(string FileToUpZip, string ZipedFolder, string password = "")
                             // Start and end of the next chunk, as fractions of the entry scaled to
                             // 1,048,576. For a 10,000-byte entry at pos 4096 these are about
                             // 429,497 and 858,993. A zero-size entry gives NaN.
-                            double rpos2 = ((double)pos / ent.Size) * (1024 * 1024);
-                            double rpos3 = (rpos / ent.Size) * (1024 * 1024);
+                            double startProgress = ((double)pos / ent.Size) * (1024 * 1024);
+                            double endProgress = (rpos / ent.Size) * (1024 * 1024);
                             if(UpNumObj != null)
-                            UpNumObj(rpos2, rpos3);
+                            UpNumObj(startProgress, endProgress);
                         }
                         catch { }
                         // The buffer never exceeds a known entry size. An empty entry reads 0 bytes
