@@ -25,19 +25,19 @@ namespace Common.UIFrame.Utils
         /// A single instance is built in the static constructor, so isProtect is one flag shared by
         /// every window passed in.
         /// </summary>
-        static readonly ScreenShotProtect cache;
+        static readonly ScreenShotProtect instance;
         /// <summary>
         /// 返回单例
         /// </summary>
         public static ScreenShotProtect Instance
         {     
             [MethodImpl(MethodImplOptions.NoInlining)]
-get { return cache; }
+get { return instance; }
         }
 
         static ScreenShotProtect()
         {
-            cache = new ScreenShotProtect();
+            instance = new ScreenShotProtect();
         }
 
         private ScreenShotProtect() 
