@@ -64,9 +64,7 @@ namespace Common.UIFrame.View
             switch (WindowState)
             {
                 case WindowState.Maximized:
-                    BaseWindow containing = this as BaseWindow;
-                    if (containing != null)
-                        containing.MinMaxWinButtonVisible = false;
+                    MinMaxWinButtonVisible = false;
                     maxBtn.Visibility = Visibility.Collapsed;
                     normalBtn.Visibility = Visibility.Visible;
                     break;
