@@ -82,10 +82,10 @@ public static System.Drawing.Image SetImageColorAll(System.Drawing.Image p_Image
                         pixel = System.Drawing.Color.FromArgb(pixelA, pixelR, pixelG, pixelB).ToArgb();
 
                         //原图像素对应内存段的复值
-                        (srcBytes)[0] = (byte)pixel;
-                        (srcBytes + 1)[0] = (byte)(pixel >> 8);
-                        (srcBytes + 2)[0] = (byte)(pixel >> 0x10);
-                        (srcBytes + 3)[0] = (byte)(pixel >> 0x18);
+                        srcBytes[0] = (byte)pixel;
+                        srcBytes[1] = (byte)(pixel >> 8);
+                        srcBytes[2] = (byte)(pixel >> 16);
+                        srcBytes[3] = (byte)(pixel >> 24);
                     }
                     srcBytes += srcOffset;
                 }
