@@ -101,12 +101,9 @@ namespace Common
             {
                 quality = 100;
             }
-            var tFormat = ImageFormat.Jpeg;
-            var encoderParams = new EncoderParameters(1) { Param = new EncoderParameter[] { new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, quality) } };
             // A positive width and height give a thumbnail of that size, else the source's size.
             var bitmapWidth = 0 < width && 0 < height ? width : source.Width;
             var bitmapHeight = 0 < width && 0 < height ? height : source.Height;
-            var encoder = ImageCodecInfo.GetImageEncoders().Single(it => it.FormatID == tFormat.Guid);
             return SaveBitmap(bitmapWidth, bitmapHeight, (graphics) =>
             {
                 graphics.Clear(Color.White);

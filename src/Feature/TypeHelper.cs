@@ -34,7 +34,7 @@ namespace Common.Feature
             // cannot accept a string makes SetValue throw.
             if (property != null)
             {
-                objType.GetProperty(name).SetValue(obj, Value, null);
+                property.SetValue(obj, Value, null);
                 return true;
             }
             return false;

@@ -19,7 +19,7 @@ public static Guid Get(string value, Guid? defaultId = null)
             {
                 //取得MD5类的默认实例（命名空间：system.security.cryptography）
                 MD5 md5 = MD5.Create();
-                byte[] dataMd5 = md5.ComputeHash(UTF8Encoding.Default.GetBytes(value));
+                byte[] dataMd5 = md5.ComputeHash(Encoding.Default.GetBytes(value));
                 return new Guid(dataMd5);
             }
             catch

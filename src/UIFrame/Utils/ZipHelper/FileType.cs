@@ -170,15 +170,14 @@ public static string GetFileType(string path)
         /// <summary>
         /// 获取转换文件枚举
         /// </summary>
-        /// <param name="s">文件头</param>
+        /// <param name="code">文件头</param>
         /// <returns>返回文件类型</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-private static string GetEnumTypeName(string s)
+private static string GetEnumTypeName(string code)
         {
             // A numeric string not listed in the enum still parses and comes back as its digits.
             // An empty string throws ArgumentException.
-            string FileEnumSting = ((FileExtension)Enum.Parse(typeof(FileExtension), s)).ToString();
-            return FileEnumSting;
+            return ((FileExtension)Enum.Parse(typeof(FileExtension), code)).ToString();
         }
     }
 }
